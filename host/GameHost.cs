@@ -63,6 +63,15 @@ namespace Host
 					if (!UICamera.Click(clicked)) return "click: " + rest + " does not take taps now";
 					RunFor(Engine.FrameStep * 2, afterFrame);
 					return "";
+				case "slide":
+					int cut = rest.LastIndexOf(' ');
+					float to;
+					GameObject slid = cut < 0 ? null : FindNamed(rest.Substring(0, cut));
+					UISlider slider = slid == null ? null : slid.GetComponent<UISlider>();
+					if (slider == null || !float.TryParse(rest.Substring(cut + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out to)) return "slide: give an active slider and a value from 0 to 1";
+					slider.sliderValue = to;
+					RunFor(Engine.FrameStep * 2, afterFrame);
+					return "";
 				case "type":
 					int gap = rest.IndexOf(' ');
 					string field = gap < 0 ? rest : rest.Substring(0, gap);
@@ -87,6 +96,8 @@ namespace Host
 		/// <summary>The active object a command names: a name or path as GameObject.Find takes it, or "path#n" for the n-th (from 1) of the active objects with that path, in the order they were made (rows a game instantiates share one name).</summary>
 		static GameObject FindNamed(string path)
 		{
+			GameObject whole = UnityEngine.Object.FindObjectsOfType<GameObject>().FirstOrDefault(g => g.name == path);
+			if (whole != null) return whole;
 			int hash = path.LastIndexOf('#');
 			int n;
 			if (hash < 0 || !int.TryParse(path.Substring(hash + 1), NumberStyles.Integer, CultureInfo.InvariantCulture, out n)) return GameObject.Find(path);

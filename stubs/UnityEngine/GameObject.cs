@@ -57,11 +57,7 @@ namespace UnityEngine
 		}
 		public void SetActiveRecursively(bool state)
 		{
-			foreach (Transform t in transform.AllDescendants()) t.gameObject.activeSelfValue = state;
-			bool was = activeInHierarchy;
-			activeSelfValue = !state;
-			SetActive(state);
-			if (was == activeInHierarchy && state) Engine.ActiveChanged(this, false);
+			foreach (Transform t in transform.AllDescendants()) t.gameObject.SetActive(state);
 		}
 		public bool CompareTag(string tag) { return tagValue == tag; }
 

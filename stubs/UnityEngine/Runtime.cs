@@ -279,7 +279,7 @@ namespace UnityEngine
 		}
 		public static void UnloadAsset(Object assetToUnload) { }
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { doneValue = true }; }
-		public static Object[] FindObjectsOfTypeAll(Type type) { return Object.FindObjectsOfType(type); }
+		public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.SceneObjects().Where(type.IsInstanceOfType).ToArray<Object>(); }
 	}
 
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }

@@ -282,9 +282,7 @@ namespace Game.Tests
 			Assert.Equal("Hammerhead Dropship", Text("StatTitle"));
 			Assert.Equal("Crew: 2\nPassengers: 8\nArmament: twin chin cannons", Text("StatsText"));
 			Assert.Equal("Dropship1024", ui.mainMenuManager.databaseSelectedItemTexture.mainTexture.name);
-			// a link row is named after its address, which a click command can't name: tapped here directly
-			UILabel link = GameObject.Find("StatsTable").GetComponentsInChildren<UILabel>().Single(l => l.text == "Dropship records");
-			Assert.True(UICamera.Click(link.transform.parent.gameObject));
+			Click("http://www.game-site.example/database/dropship");
 			Assert.Contains("OpenURL: http://www.game-site.example/database/dropship", log);
 
 			Click("DatabaseItem(Clone)#2");
