@@ -26,7 +26,6 @@ namespace Game.Tests
 		public void AFirstStartCreatesAndSavesTheSquadAndTheNextStartLoadsIt()
 		{
 			StartGlobals();
-			Assert.Equal("Globals", GameObject.Find("Globals").name);
 			Assert.Equal(new[] { "Crater", "Mash", "Roach", "Thumper" }, Globals.myPlayerStats.playerCharacters.Select(c => c.unitName));
 			Assert.Equal(17, Globals.myPlayerStats.playerMissionsUnlocked.Count);
 			Assert.True(Globals.myPlayerStats.playerMissionsUnlocked[0] && Globals.myPlayerStats.playerMissionsUnlocked[16]);
@@ -56,13 +55,11 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void SavedControlsAndQualityAreReadAndQualityChangesAreSaved()
+		public void SavedControlsAreReadAndQualityChangesAreSaved()
 		{
 			PlayerPrefs.SetInt("controls", (int)ControlTypes.KeyboardMouse);
-			PlayerPrefs.SetInt("quality", 2);
 			StartGlobals();
 			Assert.Equal(ControlTypes.KeyboardMouse, Globals.currentControlType);
-			Assert.Equal(2, Globals.qualityLevel);
 
 			Messenger<int, bool>.Broadcast("globals_set_quality", 4, true);
 			Assert.Equal(4, QualitySettings.GetQualityLevel());

@@ -11,21 +11,7 @@ namespace Game.Tests
 	public class MainMenuTests : EngineTest
 	{
 		readonly GameHost host = new GameHost();
-		readonly List<string> log = new List<string>();
 		TCTUIController ui;
-
-		public MainMenuTests()
-		{
-			Debug.Logged += Record;
-		}
-
-		public override void Dispose()
-		{
-			Debug.Logged -= Record;
-			base.Dispose();
-		}
-
-		void Record(LogType type, string text) { lock (log) log.Add(text); }
 
 		void Boot()
 		{

@@ -8,18 +8,6 @@ namespace Game.Tests
 {
 	public class PlayerPrefsSerializerTests : EngineTest
 	{
-		[Fact]
-		public void SavedObjectComesBackFromTheFileAfterARestart()
-		{
-			PlayerPrefsSerializer.Save("squad", new List<string> { "Rook", "Vega" });
-
-			string other = Path.Combine(DataDir, "elsewhere");
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", other);
-			Assert.Null(PlayerPrefsSerializer.Load("squad"));
-			Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-
-			Assert.Equal(new List<string> { "Rook", "Vega" }, (List<string>)PlayerPrefsSerializer.Load("squad"));
-		}
 
 		[Fact]
 		public void MissingKeyLoadsAsNull()

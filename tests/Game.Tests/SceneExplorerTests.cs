@@ -136,24 +136,18 @@ namespace Game.Tests
 			Engine.Step();
 			client.Connect(managers, window, endPoint, () => connected = true, () => lost = true, null);
 			GameObject globals = GameObject.Find("Globals");
-			int created = 0;
-			Action<LogType, string> count = (type, message) => { if (message == "Creating New Player") created++; };
-			UnityEngine.Debug.Logged += count;
-			try
+			int logged = log.Count;
+			foreach (bool active in new[] { false, true })
 			{
-				foreach (bool active in new[] { false, true })
-				{
-					var hierarchy = new CommandSendSceneHierarchy(Ask("CommandRequestSceneHierarchy", new CommandRequestSceneHierarchy().ConvertToJSON(), "CommandSendSceneHierarchy"));
-					CommandSendSceneHierarchy.GameObjectItem item = hierarchy.GameObjects.Single(g => g.Name == "Globals");
-					Assert.Equal(!active, item.Active);
-					var change = new CommandSendSceneChange { InstanceId = item.InstanceId, Name = item.Name, Active = active };
-					window.SendCommand(window, new Command { command = "CommandSendSceneChange", innerJSON = change.ConvertToJSON(), uid = SceneExplorerCommon.GetUID() });
-					RunUntil(() => globals.activeSelf == active);
-				}
-				Messenger.Broadcast("globals_create_new_player");
-				Assert.Equal(1, created);
+				var hierarchy = new CommandSendSceneHierarchy(Ask("CommandRequestSceneHierarchy", new CommandRequestSceneHierarchy().ConvertToJSON(), "CommandSendSceneHierarchy"));
+				CommandSendSceneHierarchy.GameObjectItem item = hierarchy.GameObjects.Single(g => g.Name == "Globals");
+				Assert.Equal(!active, item.Active);
+				var change = new CommandSendSceneChange { InstanceId = item.InstanceId, Name = item.Name, Active = active };
+				window.SendCommand(window, new Command { command = "CommandSendSceneChange", innerJSON = change.ConvertToJSON(), uid = SceneExplorerCommon.GetUID() });
+				RunUntil(() => globals.activeSelf == active);
 			}
-			finally { UnityEngine.Debug.Logged -= count; }
+			Messenger.Broadcast("globals_create_new_player");
+			Assert.Equal(1, log.Skip(logged).Count(m => m == "Creating New Player"));
 		}
 
 		[Fact]

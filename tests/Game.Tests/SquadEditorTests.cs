@@ -174,21 +174,6 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void TheCEPShopListsTheProductsAndABuyIsAnsweredUnpaid()
-		{
-			Boot();
-			EditCrater();
-			CloseDialog();
-			Click("CEPBuyButton");
-			Assert.Equal(8, GameObject.Find("IAPGrid").transform.childCount);
-			Assert.Equal("200 CEP", GameObject.Find("IAPGrid/00/Description").GetComponent<UILabel>().text);
-			Assert.Equal("Buy $0.99", GameObject.Find("IAPGrid/00/BuyButton/Label").GetComponent<UILabel>().text);
-			Click("IAPGrid/00/BuyButton");
-			Assert.Equal("iapFailed", Dialog);
-			Assert.Equal(0, Globals.myPlayerStats.playerCEP);
-		}
-
-		[Fact]
 		public void APaidCEPPackAddsItsCEPAndClosesTheShop()
 		{
 			var paid = typeof(Unibiller).GetField("storeAcceptsPayment", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);

@@ -14,9 +14,12 @@ namespace Game.Tests
 	public abstract class EngineTest : IDisposable
 	{
 		protected readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
+		/// <summary>What the game logged during the test, and the exceptions among it.</summary>
+		protected readonly System.Collections.Generic.List<string> log = new System.Collections.Generic.List<string>(), errors = new System.Collections.Generic.List<string>();
 
 		protected EngineTest()
 		{
+			Debug.Logged += Record;
 			Directory.CreateDirectory(DataDir);
 			Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
 			Restart();
@@ -48,8 +51,15 @@ namespace Game.Tests
 					if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsInitOnly && !f.IsLiteral) f.SetValue(null, null);
 		}
 
+		void Record(LogType type, string text)
+		{
+			lock (log) log.Add(text);
+			if (type == LogType.Exception) lock (errors) errors.Add(text);
+		}
+
 		public virtual void Dispose()
 		{
+			Debug.Logged -= Record;
 			Engine.Reset();
 			try { Directory.Delete(DataDir, true); } catch (IOException) { }
 		}
