@@ -1,4 +1,8 @@
-// Achievements, indexing StatsManager's achievement arrays (medical20, kill20, kill50, kill75, sniper20, dockstarguard, melee20, missionscompleted8, fighters30, airstrikes6, vehicles10, lyriuscampaign, repair20, revive20).
+/*
+ * Achievements, indexing StatsManager's achievement arrays (medical20, kill20, kill50, kill75,
+ * sniper20, dockstarguard, melee20, missionscompleted8, fighters30, airstrikes6, vehicles10,
+ * lyriuscampaign, repair20, revive20).
+ */
 public enum Achievements {
 	AWARD_FOR_GALLANTRY,
 	COMBAT_SHIELD,

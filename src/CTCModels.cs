@@ -1,4 +1,6 @@
-// Character training courses (abilities); the names are sprite names and localisation keys.
+/*
+ * Character training courses (abilities); the names are sprite names and localisation keys.
+ */
 public enum CTCModels {
 	None,
 	ctcVehicleRepair,

@@ -1,4 +1,6 @@
-// Kinds of character training course.
+/*
+ * Kinds of character training course.
+ */
 public enum CTCTypes {
 	Weapon
 }

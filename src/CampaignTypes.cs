@@ -1,4 +1,6 @@
-// Campaigns, indexing PlayerStats.campaignsUnlocked and completedCampaigns.
+/*
+ * Campaigns, indexing PlayerStats.campaignsUnlocked and completedCampaigns.
+ */
 public enum CampaignTypes {
 	Lyrius = 0
 }

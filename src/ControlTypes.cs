@@ -1,4 +1,6 @@
-// Control scheme; stored as an int in PlayerPrefs "controls".
+/*
+ * Control scheme; stored as an int in PlayerPrefs "controls".
+ */
 public enum ControlTypes {
 	Touchscreen,
 	KeyboardMouse

@@ -1,7 +1,7 @@
 /*
  * A cover spot: a trigger on a "cover" object (layer Cover, RAIN aspect "cover"), kept in
  * Globals.coverList. A unit sent to it (HeadingToCover) holds it while it is on its way, so
- * CoverAvailable(false) is false for the others. The unit that was sent steps into it and takes it
+ * CoverAvailable(false) is false for the others. That unit (or any, if none is sent) steps in and takes it
  * if it is free, getting InCover(this), and OutOfCover(this) when it steps out; finding it taken,
  * it gets CoverOccupied. OccupantDied frees it without a message, the dying unit sends OutOfCover
  * to itself. It protects against attackers inside its arc, centred on its forward direction.
@@ -78,9 +78,9 @@ public class Cover : MonoBehaviour
 
 	void OnTriggerEnter(Collider other)
 	{
-		// a unit takes the cover it was sent to
+		// a unit takes the cover it was sent to, or a free one it steps onto
 		GameObject unitObject = other.gameObject;
-		if (headingUnit == null || unitObject != headingUnit)
+		if (headingUnit != null ? unitObject != headingUnit : unitObject.GetComponent<BaseManager>() == null)
 		{
 			return;
 		}

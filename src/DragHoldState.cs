@@ -1,4 +1,6 @@
-// State of a press-and-hold on a unit (UnitControlManager).
+/*
+ * State of a press-and-hold on a unit (UnitControlManager).
+ */
 public enum DragHoldState {
 	None,
 	Waiting,

@@ -1,4 +1,6 @@
-// Page shown by the end-of-mission panel.
+/*
+ * Page shown by the end-of-mission panel.
+ */
 public enum EndMissionPanelMode {
 	ShowingObjectives,
 	ShowingLevelUpStats

@@ -1,4 +1,6 @@
-// Kinds of state an EventStateBroadcaster reports.
+/*
+ * Kinds of state an EventStateBroadcaster reports.
+ */
 public enum EventStateTypes {
 	Timer,
 	Occupy

@@ -1,4 +1,6 @@
-// Explosions that ParticleManager spawns and SplashDamage applies.
+/*
+ * Explosions that ParticleManager spawns and SplashDamage applies.
+ */
 public enum ExplosionTypes {
 	VehicleExplosion,
 	MechExplosion,

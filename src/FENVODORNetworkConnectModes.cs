@@ -1,4 +1,6 @@
-// Connection mode of a scene explorer network manager.
+/*
+ * Connection mode of a scene explorer network manager.
+ */
 public enum FENVODORNetworkConnectModes {
 	None
 }

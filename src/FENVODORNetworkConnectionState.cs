@@ -1,4 +1,6 @@
-// Connection state of a scene explorer network manager.
+/*
+ * Connection state of a scene explorer network manager.
+ */
 public enum FENVODORNetworkConnectionState {
 	Disconnected
 }

@@ -5,19 +5,10 @@
  */
 using UnityEngine;
 
-public class HUDDamageIndicator : MonoBehaviour
+public class HUDDamageIndicator : HUDScreenMarker
 {
 	public UILabel damageLabel;
-	public Transform target;
 	public float xOffset;
-
-	private Transform thisTransform;
-	private Camera uiCamera;
-
-	void Awake()
-	{
-		thisTransform = transform;
-	}
 
 	void LateUpdate()
 	{
@@ -25,20 +16,9 @@ public class HUDDamageIndicator : MonoBehaviour
 		{
 			return;
 		}
-		Camera gameCamera = NGUITools.FindCameraForLayer(target.gameObject.layer);
-		if (uiCamera == null)
-		{
-			uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
-		}
-		if (gameCamera == null || uiCamera == null)
-		{
-			return;
-		}
 
-		Vector3 viewport = gameCamera.WorldToViewportPoint(target.position);
+		Vector3 viewport = TargetViewport();
 		viewport.x += xOffset;
-		Vector3 position = uiCamera.ViewportToWorldPoint(viewport);
-		position.z = 0f;
-		thisTransform.position = position;
+		PlaceAt(viewport);
 	}
 }

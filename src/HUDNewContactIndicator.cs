@@ -4,18 +4,9 @@
  */
 using UnityEngine;
 
-public class HUDNewContactIndicator : MonoBehaviour
+public class HUDNewContactIndicator : HUDScreenMarker
 {
-	public Transform target;
-
-	private Transform thisTransform;
-	private Camera uiCamera;
 	private float edgeMargin = 0.05f;
-
-	void Awake()
-	{
-		thisTransform = transform;
-	}
 
 	void LateUpdate()
 	{
@@ -23,17 +14,8 @@ public class HUDNewContactIndicator : MonoBehaviour
 		{
 			return;
 		}
-		Camera gameCamera = NGUITools.FindCameraForLayer(target.gameObject.layer);
-		if (uiCamera == null)
-		{
-			uiCamera = NGUITools.FindCameraForLayer(gameObject.layer);
-		}
-		if (gameCamera == null || uiCamera == null)
-		{
-			return;
-		}
 
-		Vector3 viewport = gameCamera.WorldToViewportPoint(target.position);
+		Vector3 viewport = TargetViewport();
 		if (viewport.z < 0f)
 		{
 			// behind the camera the projection is mirrored
@@ -42,8 +24,6 @@ public class HUDNewContactIndicator : MonoBehaviour
 		}
 		viewport.x = Mathf.Clamp(viewport.x, edgeMargin, 1f - edgeMargin);
 		viewport.y = Mathf.Clamp(viewport.y, edgeMargin, 1f - edgeMargin);
-		Vector3 position = uiCamera.ViewportToWorldPoint(viewport);
-		position.z = 0f;
-		thisTransform.position = position;
+		PlaceAt(viewport);
 	}
 }

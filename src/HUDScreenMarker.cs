@@ -1,7 +1,8 @@
 /*
  * What the HUD's markers over objects share (HUDCover, HUDObjectiveMarker, HUDCooldownIcon): each
  * follows its target on screen and shows only while the target is on screen and the marker's own
- * rule says so; it goes when it has no target.
+ * rule says so; it goes when it has no target. HUDDamageIndicator and HUDNewContactIndicator place
+ * themselves by their own rules through TargetViewport and PlaceAt.
  */
 using UnityEngine;
 
@@ -30,7 +31,7 @@ public abstract class HUDScreenMarker : MonoBehaviour
 	/// <summary>Shows the marker over its target when the target is on screen and shown is true; returns whether it shows.</summary>
 	protected bool Follow(bool shown)
 	{
-		Vector3 viewport = gameCamera.WorldToViewportPoint(target.position);
+		Vector3 viewport = TargetViewport();
 		bool onScreen = viewport.z > 0f && viewport.x > 0f && viewport.x < 1f && viewport.y > 0f && viewport.y < 1f;
 		bool show = onScreen && shown;
 		foreach (UIWidget w in widgets)
@@ -39,10 +40,22 @@ public abstract class HUDScreenMarker : MonoBehaviour
 		}
 		if (show)
 		{
-			Vector3 position = uiCamera.ViewportToWorldPoint(viewport);
-			position.z = 0f;
-			thisTransform.position = position;
+			PlaceAt(viewport);
 		}
 		return show;
+	}
+
+	/// <summary>Where the target is in the game camera's viewport.</summary>
+	protected Vector3 TargetViewport()
+	{
+		return gameCamera.WorldToViewportPoint(target.position);
+	}
+
+	/// <summary>Puts the marker at that viewport point on the UI.</summary>
+	protected void PlaceAt(Vector3 viewport)
+	{
+		Vector3 position = uiCamera.ViewportToWorldPoint(viewport);
+		position.z = 0f;
+		thisTransform.position = position;
 	}
 }

@@ -1,4 +1,6 @@
-// Two-finger gesture in progress (UnitControlManager).
+/*
+ * Two-finger gesture in progress (UnitControlManager).
+ */
 public enum InputGestureTypes {
 	None,
 	Rotate,

@@ -1,4 +1,6 @@
-// Kinds of item.
+/*
+ * Kinds of item.
+ */
 public enum ItemTypes {
 	Grenade,
 	Medical,

@@ -1,4 +1,6 @@
-// Languages; a name is the name of its language table.
+/*
+ * Languages; a name is the name of its language table.
+ */
 public enum Languages {
 	englishUS
 }

@@ -1,4 +1,6 @@
-// Leaderboards, indexing StatsManager's leaderboard id arrays.
+/*
+ * Leaderboards, indexing StatsManager's leaderboard id arrays.
+ */
 public enum Leaderboards {
 	CampaignScore = 0,
 	SkirmishScore = 1

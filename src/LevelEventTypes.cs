@@ -1,4 +1,6 @@
-// What a LevelBroadcastListener does when its message arrives.
+/*
+ * What a LevelBroadcastListener does when its message arrives.
+ */
 public enum LevelEventTypes {
 	MissionFailed,
 	ActivateObjective,

@@ -1,4 +1,6 @@
-// Kinds of loot: items refilled for the squad, support calls, bio-humans.
+/*
+ * Kinds of loot: items refilled for the squad, support calls, bio-humans.
+ */
 public enum LootTypes {
 	Item,
 	Support,

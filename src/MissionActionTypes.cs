@@ -1,4 +1,6 @@
-// What a MissionUnitAction does to its units.
+/*
+ * What a MissionUnitAction does to its units.
+ */
 public enum MissionActionTypes {
 	Move,
 	JoinPlayer,

@@ -1,4 +1,6 @@
-// What a MissionInteractEvent asks the player to do.
+/*
+ * What a MissionInteractEvent asks the player to do.
+ */
 public enum MissionInteractTypes {
 	DisarmExplosive
 }

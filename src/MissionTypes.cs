@@ -1,4 +1,6 @@
-// Kinds of mission.
+/*
+ * Kinds of mission.
+ */
 public enum MissionTypes {
 	Infantry,
 	SpaceShip

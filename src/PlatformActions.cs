@@ -1,4 +1,6 @@
-// What PlatformActiveControl does to its object on the listed platforms.
+/*
+ * What PlatformActiveControl does to its object on the listed platforms.
+ */
 public enum PlatformActions {
 	destroy,
 	disable,

@@ -1,4 +1,6 @@
-// Platforms PlatformActiveControl can act on.
+/*
+ * Platforms PlatformActiveControl can act on.
+ */
 public enum PlatformTypes {
 	AndroidPhone,
 	AndroidTablet

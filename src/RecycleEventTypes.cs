@@ -1,4 +1,6 @@
-// When a RecycleObject returns its object to the recycler.
+/*
+ * When a RecycleObject returns its object to the recycler.
+ */
 public enum RecycleEventTypes {
 	Awake,
 	Start,

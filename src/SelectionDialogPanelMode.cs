@@ -1,4 +1,6 @@
-// What the HUD selection dialog is asking.
+/*
+ * What the HUD selection dialog is asking.
+ */
 public enum SelectionDialogPanelMode {
 	Normal,
 	ReviveWithCEP,

@@ -1,4 +1,6 @@
-// What the main menu selection panel is asking.
+/*
+ * What the main menu selection panel is asking.
+ */
 public enum SelectionPanelModeTypes {
 	ResetGame,
 	OverwriteLocalSave,

@@ -1,4 +1,6 @@
-// Settings names used by the options menu.
+/*
+ * Settings names used by the options menu.
+ */
 public class SettingsManager {
 	// QualitySettings levels: the Beautiful quality button selects the BestLooking level.
 	public enum QualityLevel {

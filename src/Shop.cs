@@ -120,6 +120,7 @@ public class Shop : MonoBehaviour {
 	}
 	
 	void FindItemsToShow(){
+		qty=total=0;
 		ItemsToShow = ItemsInfo.DataWithField("type", Categories[category]);
 		if(buying){
 			int x=0;

@@ -1,4 +1,6 @@
-// What a unit is doing to carry out its current order.
+/*
+ * What a unit is doing to carry out its current order.
+ */
 public enum UnitActionStates {
 	None,
 	MoveToAttack,

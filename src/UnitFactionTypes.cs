@@ -1,4 +1,6 @@
-// Faction of a unit.
+/*
+ * Faction of a unit.
+ */
 public enum UnitFactionTypes {
 	Marine
 }

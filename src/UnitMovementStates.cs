@@ -1,4 +1,6 @@
-// How a unit is moving; every mover writes Stopped when it halts.
+/*
+ * How a unit is moving; every mover writes Stopped when it halts.
+ */
 public enum UnitMovementStates {
 	Stopped,
 	Moving,

@@ -1,4 +1,7 @@
-// Who controls a unit; None is an empty vehicle (CarryingCapacity), taken over by whoever boards it.
+/*
+ * Who controls a unit; None is an empty vehicle (CarryingCapacity), taken over by whoever boards
+ * it.
+ */
 public enum UnitOwnerTypes {
 	Player,
 	AI,

@@ -1,4 +1,6 @@
-// What a UnitStateBroadcastListener does to its unit; Move is the default.
+/*
+ * What a UnitStateBroadcastListener does to its unit; Move is the default.
+ */
 public enum UnitStateListenerActions {
 	Move,
 	JoinPlayer,

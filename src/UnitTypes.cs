@@ -1,4 +1,7 @@
-// Kinds of unit. ParticleManager.fireSmoke is indexed by the integer value, so its elements follow this order.
+/*
+ * Kinds of unit. ParticleManager.fireSmoke is indexed by the integer value, so its elements follow
+ * this order.
+ */
 public enum UnitTypes {
 	Infantry,
 	Android,

@@ -1,6 +1,8 @@
-// Voice lines; a value is the index of its clip in Resources "VoiceFX/<n>" (29 clips, 0-28).
-// The numbers Globals puts in the random pools (0, 2, 4-6, 8, 11, 13-17, 23-25, 28) are lines
-// played only by number; the named lines take the other 13 indexes, in name order like the clips.
+/*
+ * Voice lines; a value is the index of its clip in Resources "VoiceFX/<n>" (29 clips, 0-28).
+ * The numbers Globals puts in the random pools (0, 2, 4-6, 8, 11, 13-17, 23-25, 28) are lines
+ * played only by number; the named lines take the other 13 indexes, in name order like the clips.
+ */
 public enum VoiceChatterLines {
 	AirstrikeIncoming = 1,
 	CloakEngaged = 3,

@@ -15,7 +15,6 @@ public class WeaponButtonController : MonoBehaviour {
 	public UISprite selectedToggleStateBackground;
 
 	private bool weaponBeingUnlocked;
-	// Use this for initialization
 	void Start () {
 		characterUI = GameObject.Find("characterSelectUI");
 		characterSelectController=characterUI.GetComponent<CharSelectController>();

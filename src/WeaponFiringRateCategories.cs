@@ -1,4 +1,6 @@
-// Firing rate of a weapon.
+/*
+ * Firing rate of a weapon.
+ */
 public enum WeaponFiringRateCategories {
 	SingleShot,
 	SemiAutomatic,

@@ -1,4 +1,6 @@
-// Weapon models; the names are sprite names. Kept in name order, like the weapon tables in Globals.
+/*
+ * Weapon models; the names are sprite names. Kept in name order, like the weapon tables in Globals.
+ */
 public enum WeaponModels {
 	CL1_Lance,
 	CL3_Lance,

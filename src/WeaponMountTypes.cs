@@ -1,4 +1,7 @@
-// Where a weapon is held; Infantry_MecanimController maps Rifle..None to WeaponMount 1-8 in this order.
+/*
+ * Where a weapon is held; Infantry_MecanimController maps Rifle..None to WeaponMount 1-8 in this
+ * order.
+ */
 public enum WeaponMountTypes {
 	Rifle,
 	Rifle2,

@@ -1,4 +1,7 @@
-// Kinds of weapon. ParticleManager's muzzleFlashes, tracerFire and impactEffects are indexed by the integer value, so their elements follow this order.
+/*
+ * Kinds of weapon. ParticleManager's muzzleFlashes, tracerFire and impactEffects are indexed by the
+ * integer value, so their elements follow this order.
+ */
 public enum WeaponTypes {
 	None,
 	Rifle,

@@ -39,6 +39,7 @@ public class crPlayer : MonoBehaviour {
 		// The in-view list is rebuilt only when the number of overlapping colliders changes. With
 		// the same count, turning to face another object does not change the focus.
 		if(NearItems.Length != LastCount){
+			LastCount = NearItems.Length;
 			ItemsInView.Clear();
 			Vector3 to;
 			Vector3 forward;

@@ -1,4 +1,6 @@
-// Actions an object offers the player, as bit flags (crActions, ActionsHUD).
+/*
+ * Actions an object offers the player, as bit flags (crActions, ActionsHUD).
+ */
 [System.Flags]
 public enum eAvailableActions {
 	Investigate = 1,

@@ -52,6 +52,11 @@ namespace Game.Tests
 			Assert.DoesNotContain("button: Investigate", screen);
 
 			Assert.Contains("label: You pick up the gold coins.", Play("gui Continue", "gui Collect"));
+
+			// out of reach nothing has focus: the sword stays on the ground
+			GameObject.Find("Player").transform.position = new Vector3(50f, 0f, 0f);
+			Assert.Contains("button: CollectOff", Play("gui Continue", "wait 0.1", "key K"));
+			Assert.NotNull(GameObject.Find("Sword"));
 		}
 
 		[Fact]
@@ -83,6 +88,11 @@ namespace Game.Tests
 			Assert.Contains("label: 0/2", Play("gui ", "gui Sell item"));
 			Assert.Equal(350, Gold);
 			Assert.Equal(2, CMLDE.GameKeys.Valuei("Short_Sword", "value"));
+
+			// a quantity raised, then nothing of that kind to sell: selling does nothing
+			Play("gui Buy...", "gui Farming", "gui ", "gui Sell...", "gui Sell item");
+			Assert.Equal(350, Gold);
+			Assert.Empty(errors);
 		}
 
 		[Fact]
