@@ -2,6 +2,7 @@
 // LanguageSelect, with the RightHand and LeftHand mounts) faces a pouch of gold coins, a sword on the
 // ground and Bob the merchant (crActions, Shop, CMLDE); and the weapon prefabs Equip mounts.
 using UnityEngine;
+using static Host.Build;
 
 namespace Host
 {
@@ -56,20 +57,12 @@ namespace Host
 			merchant.AddComponent<CMLDE>().dialogueFile = "Dialogues/Merchant";
 		}
 
-		static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-		{
-			GameObject child = new GameObject(name);
-			child.transform.parent = parent.transform;
-			child.transform.localPosition = localPosition;
-			return child;
-		}
-
 		/// <summary>An item on the ground: the object, and under it the pickup that holds the actions (destroyed with its parent on collect).</summary>
 		static void Collectible(string name, Vector3 position, string item, int qty, string dialogue)
 		{
 			GameObject root = new GameObject(name);
 			root.transform.position = position;
-			GameObject pickup = Child(root, name + "Pickup", Vector3.zero);
+			GameObject pickup = Child(root, name + "Pickup");
 			pickup.AddComponent<SphereCollider>().radius = 0.15f;
 			crActions actions = pickup.AddComponent<crActions>();
 			actions.CanCollect = actions.CanInvestigate = true;

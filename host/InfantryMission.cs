@@ -9,13 +9,14 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using static Host.Build;
 
 namespace Host
 {
 	public static class InfantryMission
 	{
 		// layers as Globals numbers them
-		const int LayerWalkable = 18, LayerWall = 15, LayerCover = 14, LayerSensor = 13, LayerItem = 16;
+		const int LayerWalkable = 18, LayerWall = 15, LayerCover = 14, LayerSensor = 13, LayerItem = 16, LayerPlayerUnit = 11;
 
 		/// <summary>Where things stand on the battlefield (world units, the ground at y = 0).</summary>
 		public static readonly Vector3[] SquadPositions = { new Vector3(-3f, 0f, -10f), new Vector3(-1f, 0f, -10f), new Vector3(1f, 0f, -10f), new Vector3(3f, 0f, -10f) };
@@ -35,7 +36,7 @@ namespace Host
 
 		static readonly int[] infantryMissions = { 1, 2, 3, 4, 6, 7, 8, 9, 10, 12, 13, 14, 15, 16 };
 
-		/// <summary>Registers the infantry mission scenes (over the menu's placeholders) and the prefabs they load by path.</summary>
+		/// <summary>Registers the infantry mission scenes and the prefabs they load by path.</summary>
 		public static void Register()
 		{
 			foreach (int number in infantryMissions)
@@ -85,6 +86,7 @@ namespace Host
 			BuildEffects();
 			UnityEngine.Object.Instantiate(Asset(Prefabs.GameMusic));
 			BuildGround();
+			BuildScenery();
 
 			// the squad
 			GameObject squadPrefab = Asset(PlayerCharacter);
@@ -151,30 +153,15 @@ namespace Host
 		// ---- the camera rig: pan and turn on the offset, height on the rotate offset, zoom on the camera; the intro path ----
 		static void BuildCamera()
 		{
-			GameObject rig = new GameObject("CameraOffset");
-			rig.transform.position = CameraRigPosition;
-			GameObject rotate = new GameObject("CameraRotateOffset");
-			rotate.transform.parent = rig.transform;
-			rotate.transform.localPosition = Vector3.zero;
-			GameObject cameraObject = new GameObject("Main Camera") { tag = "MainCamera" };
-			cameraObject.transform.parent = rotate.transform;
+			GameObject cameraObject = SpaceMission.CameraRig(CameraRigPosition, CameraLocalPosition.y, CameraPitch).gameObject;
 			cameraObject.transform.localPosition = CameraLocalPosition;
-			cameraObject.transform.localRotation = Quaternion.Euler(CameraPitch, 0f, 0f);
-			Camera camera = cameraObject.AddComponent<Camera>();
-			camera.cullingMask = ~(1 << MissionHud.LayerUI);
 			cameraObject.AddComponent<AudioSource>();
-			GameObject bumper = new GameObject("CameraCollision");
-			bumper.transform.parent = cameraObject.transform;
-			bumper.transform.localPosition = Vector3.zero;
+			GameObject bumper = Child(cameraObject, "CameraCollision");
 			SphereCollider bumperSphere = bumper.AddComponent<SphereCollider>();
 			bumperSphere.isTrigger = true;
 			bumperSphere.radius = 2f;
 			bumper.AddComponent<Rigidbody>().isKinematic = true;
 			bumper.AddComponent<CameraCollision>();
-			CameraControlManager control = rig.AddComponent<CameraControlManager>();
-			control.cameraOffsetTransform = rig.transform;
-			control.cameraRotateOffsetTransform = rotate.transform;
-			control.mainCameraTransform = cameraObject.transform;
 
 			// the intro: from over the enemy lines down to where the camera rests, looking the way it rests
 			GameObject path = new GameObject("CameraPath") { tag = "CameraPath" };
@@ -219,7 +206,34 @@ namespace Host
 			wall.transform.position = position;
 			wall.AddComponent<BoxCollider>().size = size;
 			wall.AddComponent<MeshRenderer>().Painted();
+			// on Android the walls take the mobile shader's material
+			PlatformAlternateMaterial mobile = wall.AddComponent<PlatformAlternateMaterial>();
+			mobile.platforms = new List<PlatformTypes> { PlatformTypes.AndroidPhone, PlatformTypes.AndroidTablet };
+			mobile.targetRenderer = wall.renderer;
+			mobile.alternateMaterial = new Material(Shader.Find("Mobile/Diffuse")) { name = name + "Mobile" };
 			return wall;
+		}
+
+		// ---- the scenery the settings gate: the smoke over the bunker (from quality Good) and its lamp (from Simple), the heat haze (not on Android), the designers' guide ----
+		static void BuildScenery()
+		{
+			GameObject smoke = Effect("BunkerSmoke");
+			smoke.transform.position = new Vector3(6f, 3f, 30f);
+			QualityLevelActiveControl smokeQuality = smoke.AddComponent<QualityLevelActiveControl>();
+			smokeQuality.action = PlatformActions.disable;
+			smokeQuality.minimumQualityLevel = 3;
+			GameObject lamp = Marker("BunkerLamp", new Vector3(0f, 3.5f, 27f));
+			lamp.AddComponent<Light>().color = new Color(1f, 0.8f, 0.5f, 1f);
+			QualityLevelActiveControl lampQuality = lamp.AddComponent<QualityLevelActiveControl>();
+			lampQuality.action = PlatformActions.disable;
+			lampQuality.minimumQualityLevel = 2;
+			PlatformActiveControl haze = Effect("HeatHaze").AddComponent<PlatformActiveControl>();
+			haze.action = PlatformActions.destroy;
+			haze.platforms = new List<PlatformTypes> { PlatformTypes.AndroidPhone, PlatformTypes.AndroidTablet };
+			// the outline of the camera limits that the level designers place by: gone as the level loads
+			GameObject guide = Marker("CameraLimitsGuide", Vector3.zero);
+			guide.AddComponent<MeshRenderer>().Painted();
+			guide.AddComponent<DestroyOnLoad>();
 		}
 
 		static GameObject Marker(string name, Vector3 position)
@@ -353,11 +367,11 @@ namespace Host
 			go.AddComponent<AudioSource>();
 			go.AddComponent<RAIN.Core.RAINAgent>().maxSpeed = stats.speed;
 			go.AddComponent<RAIN.Ontology.Decoration>();
-			GameObject sensor = Child(go, "Sensor", Vector3.zero);
+			GameObject sensor = Child(go, "Sensor");
 			sensor.layer = LayerSensor;
 			sensor.AddComponent<SphereCollider>().isTrigger = true;
 			sensor.AddComponent<RAIN.Sensors.SphereSensor>();
-			GameObject model = Child(go, "Model", Vector3.zero);
+			GameObject model = Child(go, "Model");
 			model.AddComponent<SkinnedMeshRenderer>().Painted();
 			model.AddComponent<AnimatorPlaceholder>().controller = new RuntimeAnimatorController { name = "InfantryController" };
 			GameObject spine = Child(model, "Spine", new Vector3(0f, 1.2f, 0f));
@@ -395,7 +409,7 @@ namespace Host
 		/// <summary>A squad member: the saved character at its index (set on each copy), walking on the nav mesh, with its voice and the embarking behaviour.</summary>
 		public static GameObject PlayerCharacter()
 		{
-			GameObject go = new GameObject("PlayerCharacter");
+			GameObject go = new GameObject("PlayerCharacter") { layer = LayerPlayerUnit };
 			CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
 			capsule.center = new Vector3(0f, 0.9f, 0f);
 			capsule.radius = 0.4f;
@@ -432,7 +446,7 @@ namespace Host
 			controller.radius = 0.4f;
 			controller.height = 1.8f;
 			Infantry(go, stats);
-			Child(go, "PathManager", Vector3.zero).AddComponent<RAIN.Path.RAINPathManager>();
+			Child(go, "PathManager").AddComponent<RAIN.Path.RAINPathManager>();
 			go.AddComponent<RAIN.Minds.BehaviorTreeMind>();
 			go.AddComponent<RAIN.Ontology.Entity>();
 			go.AddComponent<MoveUnitRain>();
@@ -456,11 +470,11 @@ namespace Host
 			go.AddComponent<AudioSource>();
 			go.AddComponent<RAIN.Core.RAINAgent>().rotationSpeed = 120f;
 			go.AddComponent<RAIN.Ontology.Decoration>();
-			GameObject sensor = Child(go, "Sensor", Vector3.zero);
+			GameObject sensor = Child(go, "Sensor");
 			sensor.layer = LayerSensor;
 			sensor.AddComponent<SphereCollider>().isTrigger = true;
 			sensor.AddComponent<RAIN.Sensors.SphereSensor>();
-			Child(go, "PathManager", Vector3.zero).AddComponent<RAIN.Path.RAINPathManager>();
+			Child(go, "PathManager").AddComponent<RAIN.Path.RAINPathManager>();
 			GameObject head = Child(go, "TurretHead", new Vector3(0f, 1.6f, 0f));
 			head.AddComponent<MeshRenderer>().Painted();
 			UnitStats stats = EnemyStats(owner == UnitOwnerTypes.Player ? "squadTurret" : "enemyTurret", 40, WeaponModels.GPMG_MachineGun);
@@ -512,7 +526,7 @@ namespace Host
 			go.AddComponent<NavMeshAgent>();
 			go.AddComponent<RAIN.Core.RAINAgent>();
 			go.AddComponent<RAIN.Ontology.Decoration>();
-			GameObject sensor = Child(go, "Sensor", Vector3.zero);
+			GameObject sensor = Child(go, "Sensor");
 			sensor.layer = LayerSensor;
 			sensor.AddComponent<SphereCollider>().isTrigger = true;
 			sensor.AddComponent<RAIN.Sensors.SphereSensor>();
@@ -783,7 +797,7 @@ namespace Host
 			MoveExplosiveRound flight = go.AddComponent<MoveExplosiveRound>();
 			flight.moveSpeed = 30f;
 			flight.lifeTime = 2f;
-			Child(go, "Exhaust", Vector3.zero).AddComponent<ParticleSystem>();
+			Child(go, "Exhaust").AddComponent<ParticleSystem>();
 			return go;
 		}
 
@@ -811,21 +825,13 @@ namespace Host
 			GameObject go = new GameObject("ResupplyShuttle");
 			go.AddComponent<MeshRenderer>().Painted().enabled = false;
 			ResupplyShuttleManager shuttle = go.AddComponent<ResupplyShuttleManager>();
-			shuttle.hyperspaceParticles = Child(go, "Hyperspace", Vector3.zero).AddComponent<ParticleSystem>();
+			shuttle.hyperspaceParticles = Child(go, "Hyperspace").AddComponent<ParticleSystem>();
 			shuttle.engineParticles = new[] { Child(go, "EngineLeft", new Vector3(-1f, 0f, -2f)), Child(go, "EngineRight", new Vector3(1f, 0f, -2f)) };
 			foreach (GameObject engine in shuttle.engineParticles)
 			{
 				engine.AddComponent<ParticleSystem>();
 				engine.SetActive(false);
 			}
-			return go;
-		}
-
-		static GameObject Child(GameObject parent, string name, Vector3 localPosition)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			go.transform.localPosition = localPosition;
 			return go;
 		}
 	}

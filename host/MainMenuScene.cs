@@ -6,6 +6,7 @@
 // send. The squad editor (characterSelectUI) comes from SquadEditorScene.Build. Also the
 // Transitions/SMTransitionWithUserFeedback prefab with its loading screen.
 using UnityEngine;
+using static Host.Build;
 
 namespace Host
 {
@@ -19,18 +20,6 @@ namespace Host
 		public static void RegisterPrefabs()
 		{
 			Engine.RegisterPrefab("Transitions/SMTransitionWithUserFeedback", MissionTransition);
-		}
-
-		/// <summary>The mission scenes the mission table names: an empty scene each, until the missions' own builders replace them (register those after this).</summary>
-		public static void RegisterMissionPlaceholders()
-		{
-			for (int number = 1; number <= 16; number++) Engine.RegisterScene("Mission" + number.ToString("00"), EmptyMission);
-			Engine.RegisterScene("Skirmish01", EmptyMission);
-		}
-
-		static void EmptyMission()
-		{
-			new GameObject("Main Camera") { tag = "MainCamera" }.AddComponent<Camera>();
 		}
 
 		public static void Build()
@@ -166,10 +155,8 @@ namespace Host
 			for (int i = 0; i < levels.Length; i++)
 			{
 				GameObject button = Button(qualityWindow, "Quality" + levels[i], null, null, levels[i]);
-				UISprite check = Child(button, "Checkmark").AddComponent<UISprite>();
-				check.spriteName = "checkBox_01";
 				ui.QualityButtons[i] = button;
-				ui.QualityButtonCheckmarks[i] = check;
+				ui.QualityButtonCheckmarks[i] = Sprite(button, "Checkmark", "checkBox_01");
 			}
 			ui.qualityNoteLabel = Label(qualityWindow, "QualityNote", "Voice chatter is off on this device.").gameObject;
 			Button(qualityWindow, "QualityCloseButton", root, "QualityClose", "Close");
@@ -281,12 +268,12 @@ namespace Host
 			item.MissionButton = button;
 			item.CompletedColor = new Color(0.4f, 0.8f, 0.4f, 1f);
 			item.LockedColor = new Color(0.6f, 0.6f, 0.6f, 1f);
-			item.MissionSprite = Child(row, "MissionSprite").AddComponent<UISprite>();
+			item.MissionSprite = Sprite(row, "MissionSprite");
 			item.MissionTitleLabel = Label(row, "MissionTitle", "");
 			item.missionTitleLocalize = item.MissionTitleLabel.gameObject.AddComponent<UILocalize>();
 			item.MissionDescriptionLabel = Label(row, "MissionDescription", "");
 			item.missionDescriptionLocalize = item.MissionDescriptionLabel.gameObject.AddComponent<UILocalize>();
-			item.StatusSprite = Child(row, "StatusSprite").AddComponent<UISprite>();
+			item.StatusSprite = Sprite(row, "StatusSprite");
 			item.statusLabel = Label(row, "Status", "");
 			item.statusLocalize = item.statusLabel.gameObject.AddComponent<UILocalize>();
 			return row;
@@ -303,7 +290,7 @@ namespace Host
 			GameObject narration = Child(objectives, "BriefingAudio");
 			briefing.briefingAudio = narration.AddComponent<AudioSource>();
 			briefing.briefingAudio.playOnAwake = false;
-			briefing.primaryFrame = Child(objectives, "PrimaryFrame").AddComponent<UISprite>();
+			briefing.primaryFrame = Sprite(objectives, "PrimaryFrame");
 
 			briefing.uiPrimaryObjectives = Child(objectives, "PrimaryObjectives");
 			Label(briefing.uiPrimaryObjectives, "PrimaryTitle", "Primary objectives");
@@ -405,6 +392,7 @@ namespace Host
 		static GameObject DatabaseCategoryRow()
 		{
 			GameObject row = Button(null, "DatabaseCategory", null, "DatabaseCategoryButtonPressed", null);
+			row.layer = LayerUI;
 			row.AddComponent<UICheckbox>().startsChecked = false;
 			Localized(row, "ItemLabel", "");
 			return row;
@@ -413,7 +401,8 @@ namespace Host
 		static GameObject DatabaseItemRow()
 		{
 			GameObject row = Button(null, "DatabaseItem", null, "DatabaseItemButtonPressed", null);
-			Child(row, "Background").AddComponent<UISprite>().spriteName = "highlight";
+			row.layer = LayerUI;
+			Sprite(row, "Background", "highlight");
 			Label(row, "ItemNameLabel", "");
 			Label(row, "ItemDescriptionLabel", "");
 			return row;
@@ -442,6 +431,7 @@ namespace Host
 			transition.AddComponent<SMTransitionWithUserFeedback>();
 			transition.AddComponent<MissionLoading>();
 			GameObject screen = Child(transition, "LoadingScreen");
+			screen.layer = LayerUI;
 			screen.AddComponent<UIPanel>();
 			Localized(screen, "MissionTipTitleLabel", "");
 			Localized(screen, "MissionTipLabel", "");
@@ -452,34 +442,12 @@ namespace Host
 		}
 
 		// ---- helpers ----
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name) { layer = LayerUI };
-			if (parent != null) go.transform.parent = parent.transform;
-			return go;
-		}
-
 		/// <summary>A window that is off until the code opens it.</summary>
 		static GameObject Window(GameObject parent, string name)
 		{
 			GameObject go = Child(parent, name);
 			go.SetActive(false);
 			return go;
-		}
-
-		static UILabel Label(GameObject parent, string name, string text)
-		{
-			UILabel label = Child(parent, name).AddComponent<UILabel>();
-			label.text = text;
-			return label;
-		}
-
-		static UILocalize Localized(GameObject parent, string name, string key)
-		{
-			UILabel label = Label(parent, name, "");
-			UILocalize localize = label.gameObject.AddComponent<UILocalize>();
-			localize.key = key;
-			return localize;
 		}
 
 		static UIInput TextField(GameObject parent, string name)
@@ -489,22 +457,6 @@ namespace Host
 			UIInput input = go.AddComponent<UIInput>();
 			input.label = Label(go, "Label", "");
 			return input;
-		}
-
-		/// <summary>A button: a collider for the taps, UIButton, and a UIButtonMessage that sends the function to the target.</summary>
-		static GameObject Button(GameObject parent, string name, GameObject target, string function, string text)
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<UIButton>();
-			if (function != null)
-			{
-				UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-				message.target = target;
-				message.functionName = function;
-			}
-			if (text != null) Label(go, "Label", text);
-			return go;
 		}
 
 		struct ClipSpec

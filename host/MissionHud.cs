@@ -7,6 +7,7 @@
 // camera far below the battlefield; its taps come through the start program's "click".
 using System;
 using UnityEngine;
+using static Host.Build;
 
 namespace Host
 {
@@ -112,9 +113,9 @@ namespace Host
 			anchor.AddComponent<UIAnchor>();
 
 			// the header: pause, points, bio-humans, support, timer
-			Button(anchor, "PauseButton", "ToggleOptionsMenu", null, new Vector3(600f, 360f), new Vector2(60f, 60f));
+			Button(anchor, "PauseButton", null, "ToggleOptionsMenu", null, true, new Vector3(600f, 360f), new Vector2(60f, 60f));
 			Label(anchor, "PointsVarLabel", "0 + 0", new Vector3(0f, 370f));
-			GameObject bioHuman = Button(anchor, "BioHumanPanel", "BioHumanCounterPressed", null, new Vector3(-600f, 360f), new Vector2(60f, 60f));
+			GameObject bioHuman = Button(anchor, "BioHumanPanel", null, "BioHumanCounterPressed", null, true, new Vector3(-600f, 360f), new Vector2(60f, 60f));
 			Sprite(bioHuman, "BioHumanIcon", "BioHuman");
 			Label(bioHuman, "BioHumanVarLabel", "0", new Vector3(30f, 0f));
 			GameObject support = Child(anchor, "SupportPanel", new Vector3(-500f, 360f));
@@ -130,16 +131,16 @@ namespace Host
 			Sprite(anchor, "DefaultActionSprite", "Move").enabled = false;
 
 			// the ship buttons (space missions; the infantry missions hide them)
-			GameObject blaster = Button(anchor, "FireBlasterButton", "FireBlaster", null, new Vector3(560f, -300f), new Vector2(90f, 90f));
+			GameObject blaster = Button(anchor, "FireBlasterButton", null, "FireBlaster", null, true, new Vector3(560f, -300f), new Vector2(90f, 90f));
 			blaster.AddComponent<UIButtonSound>();
 			Sprite(blaster, "RechargeFill", "RechargeFill").transform.localScale = new Vector3(34f, 14f, 1f);
-			GameObject missile = Button(anchor, "FireMissileButton", "FireMissile", null, new Vector3(450f, -300f), new Vector2(90f, 90f));
+			GameObject missile = Button(anchor, "FireMissileButton", null, "FireMissile", null, true, new Vector3(450f, -300f), new Vector2(90f, 90f));
 			Sprite(missile, "Background", "ButtonBackground");
 			Label(missile, "MissileQuantity", "0", new Vector3(30f, -30f));
-			GameObject shields = Button(anchor, "ActivateShieldsButton", "ActivateShields", null, new Vector3(340f, -300f), new Vector2(90f, 90f));
+			GameObject shields = Button(anchor, "ActivateShieldsButton", null, "ActivateShields", null, true, new Vector3(340f, -300f), new Vector2(90f, 90f));
 			Slider(shields, "ShieldBar", 0f);
 			Label(shields, "ShieldQuantity", "0", new Vector3(30f, -30f));
-			GameObject swap = Button(anchor, "SwapMissileButton", "SwapMissile", null, new Vector3(230f, -300f), new Vector2(90f, 90f));
+			GameObject swap = Button(anchor, "SwapMissileButton", null, "SwapMissile", null, true, new Vector3(230f, -300f), new Vector2(90f, 90f));
 			Sprite(swap, "Missile1Icon", "Missile1");
 			Sprite(swap, "Missile2Icon", "Missile2");
 			Sprite(swap, "Missile3Icon", "Missile3");
@@ -172,16 +173,16 @@ namespace Host
 			// the tutorial message box
 			GameObject tutorial = Child(anchor, "TutorialMessageBox", new Vector3(0f, -50f));
 			Localized(tutorial, "TutorialMessageLabel", "", Vector3.zero);
-			Button(tutorial, "TutorialMessageOkButton", "HideTutorialMessage", "buttonOK", new Vector3(0f, -80f), new Vector2(120f, 50f));
+			Button(tutorial, "TutorialMessageOkButton", null, "HideTutorialMessage", "buttonOK", true, new Vector3(0f, -80f), new Vector2(120f, 50f));
 
 			// the options (pause) panel
 			GameObject options = Child(anchor, "OptionsPanel");
 			options.AddComponent<UIPanel>();
 			Localized(options, "MissionNameLabel", "", new Vector3(0f, 200f));
-			Button(options, "ContinueButton", "ToggleOptionsMenu", "buttonContinue", new Vector3(0f, 100f), new Vector2(300f, 60f));
-			Button(options, "ObjectivesButton", "ShowObjectivesPanel", "buttonObjectives", new Vector3(0f, 30f), new Vector2(300f, 60f));
-			Button(options, "HelpButton", "ShowHelpPanel", "buttonHelp", new Vector3(0f, -40f), new Vector2(300f, 60f));
-			Button(options, "EndMissionButton", "EndMission", "buttonEndMission", new Vector3(0f, -180f), new Vector2(300f, 60f));
+			Button(options, "ContinueButton", null, "ToggleOptionsMenu", "buttonContinue", true, new Vector3(0f, 100f), new Vector2(300f, 60f));
+			Button(options, "ObjectivesButton", null, "ShowObjectivesPanel", "buttonObjectives", true, new Vector3(0f, 30f), new Vector2(300f, 60f));
+			Button(options, "HelpButton", null, "ShowHelpPanel", "buttonHelp", true, new Vector3(0f, -40f), new Vector2(300f, 60f));
+			Button(options, "EndMissionButton", null, "EndMission", "buttonEndMission", true, new Vector3(0f, -180f), new Vector2(300f, 60f));
 			GameObject music = Child(options, "MusicVolumeSlider", new Vector3(0f, -250f));
 			music.AddComponent<BoxCollider>().size = new Vector3(300f, 40f, 1f);
 			UISlider musicSlider = music.AddComponent<UISlider>();
@@ -191,13 +192,13 @@ namespace Host
 			GameObject objectives = Child(anchor, "MissionObjectivesBox");
 			objectives.AddComponent<UIPanel>();
 			Child(objectives, "ObjectivesGrid").AddComponent<UIGrid>().arrangement = UIGrid.Arrangement.Vertical;
-			Button(objectives, "MissionObjectivesOkButton", "HideObjectivesPanel", "buttonOK", new Vector3(0f, -300f), new Vector2(120f, 50f));
+			Button(objectives, "MissionObjectivesOkButton", null, "HideObjectivesPanel", "buttonOK", true, new Vector3(0f, -300f), new Vector2(120f, 50f));
 
 			// the help box
 			GameObject help = Child(anchor, "HelpBox");
 			help.AddComponent<UIPanel>();
 			Localized(help, "HelpLabel", "helpText", Vector3.zero);
-			Button(help, "HelpBoxOkButton", "HideHelpPanel", "buttonOK", new Vector3(0f, -300f), new Vector2(120f, 50f));
+			Button(help, "HelpBoxOkButton", null, "HideHelpPanel", "buttonOK", true, new Vector3(0f, -300f), new Vector2(120f, 50f));
 
 			// the selection dialog
 			GameObject dialog = Child(anchor, "SelectionDialogPanel");
@@ -205,8 +206,8 @@ namespace Host
 			GameObject dialogMenu = Child(dialog, "Menu");
 			Localized(dialogMenu, "TitleLabel", "", new Vector3(0f, 120f));
 			Label(dialogMenu, "DescriptionLabel", "", new Vector3(0f, 40f));
-			Button(dialogMenu, "OkButton", "SelectionDialogPanelOkButtonPressed", "buttonOK", new Vector3(-100f, -80f), new Vector2(160f, 60f));
-			Button(dialogMenu, "NoButton", "SelectionDialogPanelNoButtonPressed", "buttonNo", new Vector3(100f, -80f), new Vector2(160f, 60f));
+			Button(dialogMenu, "OkButton", null, "SelectionDialogPanelOkButtonPressed", "buttonOK", true, new Vector3(-100f, -80f), new Vector2(160f, 60f));
+			Button(dialogMenu, "NoButton", null, "SelectionDialogPanelNoButtonPressed", "buttonNo", true, new Vector3(100f, -80f), new Vector2(160f, 60f));
 
 			// the store
 			GameObject store = Child(anchor, "IAPPanel");
@@ -214,7 +215,7 @@ namespace Host
 			GameObject storeMenu = Child(store, "Menu");
 			GameObject itemList = Child(storeMenu, "ItemList");
 			Child(itemList, "ItemGrid").AddComponent<UIGrid>().arrangement = UIGrid.Arrangement.Vertical;
-			Button(storeMenu, "CancelButton", "IAPPanelCancelButtonPressed", "buttonClose", new Vector3(0f, -300f), new Vector2(160f, 60f));
+			Button(storeMenu, "CancelButton", null, "IAPPanelCancelButtonPressed", "buttonClose", true, new Vector3(0f, -300f), new Vector2(160f, 60f));
 
 			// the restrictor that keeps taps off the battlefield while a panel shows
 			GameObject restrictorHex = Sprite(anchor, "RestrictorHex", "Restrictor").gameObject;
@@ -231,18 +232,18 @@ namespace Host
 			endPanel.AddComponent<UIPanel>();
 			endPanel.AddComponent<UIDraggablePanel>();
 			Child(endPanel, "EndMissionObjectivesGrid").AddComponent<UIGrid>().arrangement = UIGrid.Arrangement.Vertical;
-			Button(end, "EndMissionOkButton", "CloseEndMissionPanel", "buttonOK", new Vector3(0f, -320f), new Vector2(160f, 60f));
-			Button(end, "EndMissionShareButton", "ShareScore", "buttonShare", new Vector3(200f, -320f), new Vector2(160f, 60f));
+			Button(end, "EndMissionOkButton", null, "CloseEndMissionPanel", "buttonOK", true, new Vector3(0f, -320f), new Vector2(160f, 60f));
+			Button(end, "EndMissionShareButton", null, "ShareScore", "buttonShare", true, new Vector3(200f, -320f), new Vector2(160f, 60f));
 			GameObject shares = Child(end, "MultipleShareButtons");
-			Button(shares, "EndMissionShareFBButton", "ShareScoreFB", null, new Vector3(200f, -250f), new Vector2(60f, 60f));
-			Button(shares, "EndMissionShareTwitterButton", "ShareScoreTwitter", null, new Vector3(270f, -250f), new Vector2(60f, 60f));
+			Button(shares, "EndMissionShareFBButton", null, "ShareScoreFB", null, true, new Vector3(200f, -250f), new Vector2(60f, 60f));
+			Button(shares, "EndMissionShareTwitterButton", null, "ShareScoreTwitter", null, true, new Vector3(270f, -250f), new Vector2(60f, 60f));
 			return root;
 		}
 
 		// ---- the rows and indicators HUDManager instantiates ----
 		static GameObject ObjectiveItem()
 		{
-			GameObject go = Child(null, "ObjectiveItem");
+			GameObject go = new GameObject("ObjectiveItem") { layer = LayerUI };
 			Localized(go, "ObjectiveTitle", "", new Vector3(0f, 30f));
 			Label(go, "ObjectiveDescription", "", Vector3.zero);
 			return go;
@@ -250,7 +251,7 @@ namespace Host
 
 		static GameObject SkirmishStat()
 		{
-			GameObject go = Child(null, "SkirmishStat");
+			GameObject go = new GameObject("SkirmishStat") { layer = LayerUI };
 			Localized(go, "StatTitle", "", Vector3.zero);
 			Label(go, "StatValue", "", new Vector3(200f, 0f));
 			return go;
@@ -258,7 +259,7 @@ namespace Host
 
 		static GameObject LevelUpItem()
 		{
-			GameObject go = Child(null, "LevelUpItem");
+			GameObject go = new GameObject("LevelUpItem") { layer = LayerUI };
 			Sprite(go, "Portrait", "");
 			Localized(go, "UnitName", "", new Vector3(100f, 60f));
 			foreach (string kind in new[] { "Ranged", "Melee" })
@@ -273,7 +274,7 @@ namespace Host
 
 		static GameObject IAPItem()
 		{
-			GameObject go = Child(null, "IAPItem");
+			GameObject go = new GameObject("IAPItem") { layer = LayerUI };
 			go.AddComponent<BoxCollider>().size = new Vector3(400f, 60f, 1f);
 			go.AddComponent<HUDIAPButton>();
 			Label(go, "DescriptionLabel", "", Vector3.zero);
@@ -284,7 +285,7 @@ namespace Host
 
 		static GameObject CharacterSelector()
 		{
-			GameObject go = Child(null, "CharacterSelector");
+			GameObject go = new GameObject("CharacterSelector") { layer = LayerUI };
 			go.AddComponent<BoxCollider>().size = new Vector3(100f, 100f, 1f);
 			Sprite(go, "Portrait", "");
 			Label(go, "NameLabel", "", new Vector3(0f, 60f));
@@ -297,7 +298,7 @@ namespace Host
 
 		static GameObject NewContactIndicator()
 		{
-			GameObject go = Child(null, "NewContactIndicator");
+			GameObject go = new GameObject("NewContactIndicator") { layer = LayerUI };
 			Sprite(go, "Icon", "NewContact");
 			go.AddComponent<TweenAlpha>().enabled = false;
 			go.AddComponent<TweenScale>().enabled = false;
@@ -307,7 +308,7 @@ namespace Host
 
 		static GameObject DamageIndicator()
 		{
-			GameObject go = Child(null, "DamageIndicator");
+			GameObject go = new GameObject("DamageIndicator") { layer = LayerUI };
 			HUDDamageIndicator indicator = go.AddComponent<HUDDamageIndicator>();
 			TweenAlpha alpha = go.AddComponent<TweenAlpha>();
 			alpha.from = 1f;
@@ -323,7 +324,7 @@ namespace Host
 
 		static GameObject CoverIcon()
 		{
-			GameObject go = Child(null, "CoverIcon");
+			GameObject go = new GameObject("CoverIcon") { layer = LayerUI };
 			Sprite(go, "Icon", "Cover");
 			go.AddComponent<HUDCover>();
 			return go;
@@ -331,7 +332,7 @@ namespace Host
 
 		static GameObject ObjectiveMarker()
 		{
-			GameObject go = Child(null, "ObjectiveMarker");
+			GameObject go = new GameObject("ObjectiveMarker") { layer = LayerUI };
 			Sprite(go, "Icon", "Objective");
 			HUDObjectiveMarker marker = go.AddComponent<HUDObjectiveMarker>();
 			marker.objectiveLabel = Localized(go, "ObjectiveLabel", "", new Vector3(0f, 30f));
@@ -348,7 +349,7 @@ namespace Host
 
 		static GameObject CooldownIcon()
 		{
-			GameObject go = Child(null, "CooldownIcon");
+			GameObject go = new GameObject("CooldownIcon") { layer = LayerUI };
 			Sprite(go, "Icon", "Cooldown");
 			Slider(go, "CooldownBar", 0f);
 			go.AddComponent<HUDCooldownIcon>();
@@ -358,21 +359,21 @@ namespace Host
 		/// <summary>The unit info panel of the orders menu's Stats button: the unit's name, health, weapon and attack values.</summary>
 		static GameObject SelectionInfoPanel()
 		{
-			GameObject go = Child(null, "SelectionInfoPanel");
+			GameObject go = new GameObject("SelectionInfoPanel") { layer = LayerUI };
 			go.AddComponent<UIPanel>();
 			Localized(go, "UnitNameLabel", "", new Vector3(0f, 90f));
 			Label(go, "HealthLabel", "", new Vector3(0f, 50f));
 			Localized(go, "WeaponLabel", "", new Vector3(0f, 10f));
 			Label(go, "RangedLabel", "", new Vector3(0f, -30f));
 			Label(go, "MeleeLabel", "", new Vector3(0f, -70f));
-			Button(go, "SelectionInfoCloseButton", null, "buttonClose", new Vector3(0f, -130f), new Vector2(160f, 60f));
+			Button(go, "SelectionInfoCloseButton", null, null, "buttonClose", true, new Vector3(0f, -130f), new Vector2(160f, 60f));
 			return go;
 		}
 
 		/// <summary>The HUD over a unit (HUDUnitCreator puts one under the anchor for each unit): health bar, heal and cloak bars, cover, defend and stun icons, name, passengers.</summary>
 		public static GameObject HUDUnitPrefab()
 		{
-			GameObject go = Child(null, "HUDUnit");
+			GameObject go = new GameObject("HUDUnit") { layer = LayerUI };
 			HUDUnit unit = go.AddComponent<HUDUnit>();
 			unit.healthBarSlider = Slider(go, "HealthBar", 1f);
 			unit.healthBarFrame = Sprite(unit.healthBarSlider.gameObject, "Frame", "HealthFrame");
@@ -401,57 +402,12 @@ namespace Host
 		}
 
 		// ---- helpers ----
-		static GameObject Child(GameObject parent, string name, Vector3 position = default(Vector3))
-		{
-			GameObject go = new GameObject(name) { layer = LayerUI };
-			if (parent != null) go.transform.parent = parent.transform;
-			go.transform.localPosition = position;
-			return go;
-		}
-
-		static UILabel Label(GameObject parent, string name, string text, Vector3 position)
-		{
-			UILabel label = Child(parent, name, position).AddComponent<UILabel>();
-			label.text = text;
-			return label;
-		}
-
-		static UILocalize Localized(GameObject parent, string name, string key, Vector3 position)
-		{
-			UILabel label = Label(parent, name, "", position);
-			UILocalize localize = label.gameObject.AddComponent<UILocalize>();
-			localize.key = key;
-			return localize;
-		}
-
-		static UISprite Sprite(GameObject parent, string name, string sprite)
-		{
-			UISprite s = Child(parent, name).AddComponent<UISprite>();
-			s.spriteName = sprite;
-			return s;
-		}
-
 		static UISlider Slider(GameObject parent, string name, float value)
 		{
 			GameObject go = Child(parent, name);
 			UISlider slider = go.AddComponent<UISlider>();
 			slider.sliderValue = value;
 			return slider;
-		}
-
-		/// <summary>A button of the HUD: a collider of its size in pixels for the taps, and a UIButtonMessage (its target is set by HUDManager, or is the object the code names).</summary>
-		static GameObject Button(GameObject parent, string name, string function, string textKey, Vector3 position, Vector2 size)
-		{
-			GameObject go = Child(parent, name, position);
-			go.AddComponent<BoxCollider>().size = new Vector3(size.x, size.y, 1f);
-			go.AddComponent<UIButton>();
-			if (function != null)
-			{
-				UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-				message.functionName = function;
-			}
-			if (textKey != null) Localized(go, "Label", textKey, Vector3.zero);
-			return go;
 		}
 	}
 }

@@ -13,7 +13,6 @@ namespace Host
 			if (Resources.AudioFolders.Count == 0) Resources.AudioFolders.AddRange(new[] { "Music/", "Narration/", "VoiceFX/" });
 			Engine.RegisterScene("Logos", Logos);
 			Engine.RegisterScene("MainMenu", MainMenu);
-			MainMenuScene.RegisterMissionPlaceholders();
 			MainMenuScene.RegisterPrefabs();
 			InfantryMission.Register();
 			Engine.RegisterScene("PlayerStatsDisplay", PlayerStatsDisplay);

@@ -5,6 +5,7 @@
 // "UI Root (3D)" object, which carries TCTUIController.
 using System.Linq;
 using UnityEngine;
+using static Host.Build;
 
 namespace Host
 {
@@ -54,36 +55,36 @@ namespace Host
 			select.objCharLabel = Child(select.infoBar, "CharacterName");
 			select.labelCharacterName = select.objCharLabel.AddComponent<UILabel>();
 			select.labelCharacterNameLocalize = select.objCharLabel.AddComponent<UILocalize>();
-			GameObject edit = Button(select.ControlBar, "EditCharacter", ui, "characterEditSelected", "buttonEdit");
-			GameObject about = Button(select.ControlBar, "AboutCharacter", ui, "ShowCharacterAbout", "buttonAbout");
-			GameObject start = Button(select.ControlBar, "StartGame", uiRoot, "StartGameSelected", "buttonStart");
+			GameObject edit = Button(select.ControlBar, "EditCharacter", ui, "characterEditSelected", "buttonEdit", true);
+			GameObject about = Button(select.ControlBar, "AboutCharacter", ui, "ShowCharacterAbout", "buttonAbout", true);
+			GameObject start = Button(select.ControlBar, "StartGame", uiRoot, "StartGameSelected", "buttonStart", true);
 			select.UIListCharacterSelectControls = new[] { select.buttCharPrev, select.buttCharNext, edit.GetComponent<UIButton>(), about.GetComponent<UIButton>(), start.GetComponent<UIButton>() };
 			foreach (UIButton b in select.UIListCharacterSelectControls) b.isEnabled = false;
 
 			select.aboutWindow = Child(ui, "AboutWindow");
-			select.aboutTitleLocalize = Label(select.aboutWindow, "AboutTitle").gameObject.AddComponent<UILocalize>();
-			select.aboutLocalize = Label(select.aboutWindow, "AboutText").gameObject.AddComponent<UILocalize>();
-			Button(select.aboutWindow, "AboutClose", ui, "AboutClose", "buttonOK");
+			select.aboutTitleLocalize = Localized(select.aboutWindow, "AboutTitle", null);
+			select.aboutLocalize = Localized(select.aboutWindow, "AboutText", null);
+			Button(select.aboutWindow, "AboutClose", ui, "AboutClose", "buttonOK", true);
 			select.aboutWindow.SetActive(false);
 
 			// ---- character edit: stats, weapon and item slots, steppers ----
 			select.UICharacterEdit = Animated(FadeIn(Child(ui, "CharacterEdit"), "cEdit_window"), "cEdit_windowNudge");
 			GameObject controls = Child(select.UICharacterEdit, "EditControls");
 			controls.AddComponent<UIControlManager>();
-			select.characterName = Label(controls, "EditCharacterName").gameObject.AddComponent<UILocalize>();
-			Label(controls, "StatRangedTitle").text = "Ranged attack";
+			select.characterName = Localized(controls, "EditCharacterName", null);
+			Label(controls, "StatRangedTitle", "Ranged attack");
 			select.statRanged = Label(controls, "StatRanged");
-			Label(controls, "StatMeleeTitle").text = "Melee attack";
+			Label(controls, "StatMeleeTitle", "Melee attack");
 			select.statMelee = Label(controls, "StatMelee");
-			Label(controls, "StatSensorRadiusTitle").text = "Sensor radius";
+			Label(controls, "StatSensorRadiusTitle", "Sensor radius");
 			select.statSensorRadius = Label(controls, "StatSensorRadius");
-			Label(controls, "StatHPTitle").text = "Hit points";
+			Label(controls, "StatHPTitle", "Hit points");
 			select.statHP = Label(controls, "StatHP");
 			select.primaryWeaponName = Label(controls, "PrimaryWeaponName");
 			select.secondaryWeaponName = Label(controls, "SecondaryWeaponName");
 			select.WeaponSlot1Button = WeaponSlot(controls, "WeaponSlot1", ui, select.primaryWeaponName);
 			select.WeaponSlot2Button = WeaponSlot(controls, "WeaponSlot2", ui, select.secondaryWeaponName);
-			Button(controls, "CertsButton", ui, "OpenCertList", "buttonCerts");
+			Button(controls, "CertsButton", ui, "OpenCertList", "buttonCerts", true);
 
 			WeaponStats[] weapons = Engine.BuildAsset(Prefabs.Globals).GetComponent<Globals>().weaponObjects
 				.Select(w => w.GetComponent<WeaponStats>()).ToArray();
@@ -91,8 +92,8 @@ namespace Host
 			select.SecondaryWeaponStepper = Stepper(controls, "SecondaryWeaponStepper", weapons.Where(w => !w.primaryWeapon).ToArray());
 
 			select.CEPTotalLabels = Child(ui, "CEPTotalLabels");
-			Label(select.CEPTotalLabels, "CEPTotalTitle").gameObject.AddComponent<UILocalize>().key = "cepTotal";
-			select.CEPBuyButton = Button(select.CEPTotalLabels, "CEPBuyButton", ui, "IAPButtonSelected", "buttonBuyMoreCEP");
+			Localized(select.CEPTotalLabels, "CEPTotalTitle", "cepTotal");
+			select.CEPBuyButton = Button(select.CEPTotalLabels, "CEPBuyButton", ui, "IAPButtonSelected", "buttonBuyMoreCEP", true);
 			select.CEPTotalLabels.SetActive(false);
 
 			// ---- item list ----
@@ -102,7 +103,7 @@ namespace Host
 			select.itemListPanel = itemGrid.transform.parent.GetComponent<UIDraggablePanel>();
 			select.ItemToggles = new GameObject[20];
 			for (int i = 0; i < select.ItemToggles.Length; i++) select.ItemToggles[i] = ItemToggle(itemGrid, "ItemToggle" + i.ToString("00"));
-			Button(select.ItemEditWindow, "ItemWindowClose", ui, "CloseWindowSelected", "buttonClose");
+			Button(select.ItemEditWindow, "ItemWindowClose", ui, "CloseWindowSelected", "buttonClose", true);
 			select.Item1Button = ItemSlot(controls, "ItemSlot1", ui, itemWindow, false);
 			select.Item2Button = ItemSlot(controls, "ItemSlot2", ui, itemWindow, true);
 
@@ -111,31 +112,31 @@ namespace Host
 			select.weaponEditWindow.AddComponent<WindowManager>();
 			select.weaponToggleGrid = ListPanel(select.weaponEditWindow, "WeaponListPanel", "WeaponGrid");
 			select.weaponTogglePrefab = Engine.BuildAsset(WeaponToggle);
-			Button(select.weaponEditWindow, "WeaponWindowClose", ui, "CloseWindowSelected", "buttonClose");
+			Button(select.weaponEditWindow, "WeaponWindowClose", ui, "CloseWindowSelected", "buttonClose", true);
 
 			// ---- CTC list ----
 			select.UICTCWindow = FadeIn(Child(ui, "CTCWindow"), "CTCWindowTransition");
 			select.ctcListGrid = ListPanel(select.UICTCWindow, "CTCListPanel", "CTCGrid");
 			select.ctcPrefab = Engine.BuildAsset(CTCRow);
-			Button(select.UICTCWindow, "CTCWindowClose", ui, "CloseWindowSelected", "buttonClose");
+			Button(select.UICTCWindow, "CTCWindowClose", ui, "CloseWindowSelected", "buttonClose", true);
 
 			// ---- CEP shop ----
 			select.iapEditWindow = FadeIn(Child(ui, "IAPWindow"), "cItemEdit_window");
 			select.iapListGrid = ListPanel(select.iapEditWindow, "IAPListPanel", "IAPGrid");
 			select.iapPrefab = Engine.BuildAsset(IAPRow);
-			Button(select.iapEditWindow, "IAPWindowClose", ui, "CloseWindowSelected", "buttonClose");
+			Button(select.iapEditWindow, "IAPWindowClose", ui, "CloseWindowSelected", "buttonClose", true);
 
 			// ---- purchase dialogs: yes and no go to every script below the editor; the one unlocking acts ----
 			select.purchaseDialogWindow = Child(ui, "PurchaseDialog");
-			Label(select.purchaseDialogWindow, "PurchaseQuestion").gameObject.AddComponent<UILocalize>().key = "unlockForCEP";
+			Localized(select.purchaseDialogWindow, "PurchaseQuestion", "unlockForCEP");
 			select.purchaseDialogCostLabel = Label(select.purchaseDialogWindow, "PurchaseCost");
-			Button(select.purchaseDialogWindow, "PurchaseYes", ui, "PurchaseConfirmed", "buttonYes").GetComponent<UIButtonMessage>().includeChildren = true;
-			Button(select.purchaseDialogWindow, "PurchaseNo", ui, "PurchaseCancelled", "buttonNo").GetComponent<UIButtonMessage>().includeChildren = true;
+			Button(select.purchaseDialogWindow, "PurchaseYes", ui, "PurchaseConfirmed", "buttonYes", true).GetComponent<UIButtonMessage>().includeChildren = true;
+			Button(select.purchaseDialogWindow, "PurchaseNo", ui, "PurchaseCancelled", "buttonNo", true).GetComponent<UIButtonMessage>().includeChildren = true;
 			select.purchaseDialogWindow.SetActive(false);
 			select.purchaseItemSlotDialogWindow = Child(ui, "PurchaseItemSlotDialog");
-			Label(select.purchaseItemSlotDialogWindow, "ItemSlotQuestion").gameObject.AddComponent<UILocalize>().key = "unlockItemSlot";
-			Button(select.purchaseItemSlotDialogWindow, "ItemSlotYes", ui, "PurchaseConfirmed", "buttonYes").GetComponent<UIButtonMessage>().includeChildren = true;
-			Button(select.purchaseItemSlotDialogWindow, "ItemSlotNo", ui, "PurchaseCancelled", "buttonNo").GetComponent<UIButtonMessage>().includeChildren = true;
+			Localized(select.purchaseItemSlotDialogWindow, "ItemSlotQuestion", "unlockItemSlot");
+			Button(select.purchaseItemSlotDialogWindow, "ItemSlotYes", ui, "PurchaseConfirmed", "buttonYes", true).GetComponent<UIButtonMessage>().includeChildren = true;
+			Button(select.purchaseItemSlotDialogWindow, "ItemSlotNo", ui, "PurchaseCancelled", "buttonNo", true).GetComponent<UIButtonMessage>().includeChildren = true;
 			select.purchaseItemSlotDialogWindow.SetActive(false);
 
 			TCTUIController tct = uiRoot.GetComponent<TCTUIController>();
@@ -155,7 +156,7 @@ namespace Host
 			WeaponButtonController w = go.AddComponent<WeaponButtonController>();
 			w.nameLabel = Label(go, "Name");
 			w.weaponIcon = Sprite(go, "Icon");
-			w.ctcRequiredLabel = Label(go, "CTCRequired").gameObject.AddComponent<UILocalize>();
+			w.ctcRequiredLabel = Localized(go, "CTCRequired", null);
 			w.cepCostLabel = Label(go, "WeaponCEPCost");
 			w.lockIcon = Sprite(go, "LockIcon").gameObject;
 			w.selectedToggleStateBackground = Sprite(go, "SelectedBackground");
@@ -170,8 +171,8 @@ namespace Host
 			c.ButtonTarget = Button(go, "UnlockButton", go, "OnActivate", null).GetComponent<UIButton>();
 			c.CTCFrame = Sprite(go, "Frame");
 			c.CTCIcon = Sprite(go, "Icon");
-			c.titleLabel = Label(go, "Title").gameObject.AddComponent<UILocalize>();
-			c.descLabel = Label(go, "Description").gameObject.AddComponent<UILocalize>();
+			c.titleLabel = Localized(go, "Title", null);
+			c.descLabel = Localized(go, "Description", null);
 			c.cepCostLabel = Label(go, "CEPCost");
 			c.lockIcon = Sprite(go, "LockIcon").gameObject;
 			c.ActiveColor = new Color(0.4f, 0.8f, 1f, 1f);
@@ -196,10 +197,10 @@ namespace Host
 			go.AddComponent<BoxCollider>();
 			go.AddComponent<UICheckbox>().startsChecked = false;
 			ItemButtonController item = go.AddComponent<ItemButtonController>();
-			item.nameLabel = Label(go, "Name").gameObject.AddComponent<UILocalize>();
-			item.descriptionLabel = Label(go, "Description").gameObject.AddComponent<UILocalize>();
+			item.nameLabel = Localized(go, "Name", null);
+			item.descriptionLabel = Localized(go, "Description", null);
 			item.itemIcon = Sprite(go, "Icon");
-			item.ctcRequiredLabel = Label(go, "CTCRequired").gameObject.AddComponent<UILocalize>();
+			item.ctcRequiredLabel = Localized(go, "CTCRequired", null);
 			item.cepCostLabel = Label(go, "ItemCEPCost");
 			item.lockIcon = Sprite(go, "LockIcon").gameObject;
 			item.selectedToggleStateBackground = Sprite(go, "SelectedBackground");
@@ -259,14 +260,6 @@ namespace Host
 			return grid.gameObject;
 		}
 
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			go.layer = parent.layer;
-			return go;
-		}
-
 		/// <summary>A part of the UI that is out of sight (its panel clear) until its clip, played forward, fades it in; played back, the clip fades it out.</summary>
 		static GameObject FadeIn(GameObject go, string clip)
 		{
@@ -288,28 +281,6 @@ namespace Host
 			if (endEvent != null) c.AddEvent(new AnimationEvent { functionName = endEvent, time = 0.45f });
 			animation.AddClip(c, clip);
 			foreach (string name in more) animation.AddClip(new AnimationClip { name = name, length = 0.5f }, name);
-			return go;
-		}
-
-		static UILabel Label(GameObject parent, string name)
-		{
-			return Child(parent, name).AddComponent<UILabel>();
-		}
-
-		static UISprite Sprite(GameObject parent, string name)
-		{
-			return Child(parent, name).AddComponent<UISprite>();
-		}
-
-		static GameObject Button(GameObject parent, string name, GameObject target, string function, string textKey)
-		{
-			GameObject go = Child(parent, name);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<UIButton>();
-			UIButtonMessage message = go.AddComponent<UIButtonMessage>();
-			message.target = target;
-			message.functionName = function;
-			if (textKey != null) Label(go, "Label").gameObject.AddComponent<UILocalize>().key = textKey;
 			return go;
 		}
 	}

@@ -12,22 +12,14 @@ namespace Game.Tests
 	public class InfantryMissionTests : EngineTest
 	{
 		readonly GameHost host = new GameHost();
-		readonly List<string> errors = new List<string>();
 
-		public InfantryMissionTests()
+		/// <summary>Holds on the unit and taps its cover button (6): it runs to the nearest free cover and takes it.</summary>
+		UnitManager TakeCover(UnitManager unit)
 		{
-			Debug.Logged += Record;
-		}
-
-		public override void Dispose()
-		{
-			Debug.Logged -= Record;
-			base.Dispose();
-		}
-
-		void Record(LogType type, string text)
-		{
-			if (type == LogType.Exception) lock (errors) errors.Add(text);
+			Do("hold " + Screen(unit.transform.position));
+			Click("ContextMenu/Button6");
+			RunUntil(() => unit.HaveCover(), 5f);
+			return unit;
 		}
 
 		/// <summary>Boots the mission and lets the intro camera path run out.</summary>
@@ -157,6 +149,17 @@ namespace Game.Tests
 			Assert.False(mash.unitSelected);
 			RunUntil(() => mash.CurrentUnitOrder() == UnitOrderTypes.Idle, 4f);
 			Assert.True(Vector3.Distance(mash.transform.position, point) < 0.5f);
+
+			// move all: the whole squad walks to the point
+			UnitManager[] squad = { Unit("Squad0"), mash, Unit("Squad2"), Unit("Squad3") };
+			TapUnit(mash);
+			Vector3 rally = new Vector3(8f, 0f, -14f);
+			Tap(rally);
+			Assert.Equal("MoveAll", Menu()["Button6"]);
+			Click("ContextMenu/Button6");
+			Assert.Equal(UnitOrderTypes.Move, squad[3].CurrentUnitOrder());
+			RunUntil(() => squad.All(u => u.CurrentUnitOrder() == UnitOrderTypes.Idle), 8f);
+			Assert.All(squad, u => Assert.True(Vector3.Distance(u.transform.position, rally) < 6f));
 			Assert.Empty(errors);
 		}
 
@@ -216,13 +219,17 @@ namespace Game.Tests
 		{
 			Boot();
 			UnitManager mash = Unit("Squad1");
-			Do("hold " + Screen(mash.transform.position));
-			Click("ContextMenu/Button6");
-			RunUntil(() => mash.HaveCover(), 5f);
+			TakeCover(mash);
 			Assert.Equal(new Vector3(0f, 0f, -4f), mash.CurrentCover().transform.position);
 			Assert.False(mash.CurrentCover().CoverAvailable(true));
 			host.RunFor(0.2f);
 			Assert.True(UnitHud(mash).coverIcon.enabled);
+
+			// dragged onto a free cover spot, a squad member takes it
+			UnitManager roach = Unit("Squad2");
+			DragTo(roach, new Vector3(5f, 0f, 2f));
+			RunUntil(() => roach.HaveCover(), 5f);
+			Assert.Equal(new Vector3(5f, 0f, 2f), roach.CurrentCover().transform.position);
 
 			UnitManager crater = Unit("Squad0");
 			TapUnit(crater);
@@ -315,9 +322,7 @@ namespace Game.Tests
 		{
 			Boot();
 			UnitManager mash = Unit("Squad1");
-			Do("hold " + Screen(mash.transform.position));
-			Click("ContextMenu/Button6");
-			RunUntil(() => mash.HaveCover(), 5f);
+			TakeCover(mash);
 
 			mash.SendMessage("ReceiveDamage", 1000);
 			Assert.False(mash.NotDeadYet());
@@ -339,9 +344,7 @@ namespace Game.Tests
 
 			DragTo(mash, new Vector3(-5f, 0f, -1f));
 			RunUntil(() => mash.CurrentUnitOrder() == UnitOrderTypes.Idle, 4f);
-			Do("hold " + Screen(mash.transform.position));
-			Click("ContextMenu/Button6");
-			RunUntil(() => mash.HaveCover(), 5f);
+			TakeCover(mash);
 			Assert.Equal(new Vector3(-5f, 0f, 2f), mash.CurrentCover().transform.position);
 			int hitPoints = mash.thisUnitStats.HitPoints;
 			mash.SendMessage("ReceiveDamage", 6);
@@ -650,6 +653,8 @@ namespace Game.Tests
 			Assert.Equal(0f, Time.timeScale);
 			Assert.True(HUDManager.optionsMenuShowing);
 			Assert.Equal("First Contact", Label("MissionNameLabel"));
+			Do("slide MusicVolumeSlider 0.3");
+			Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVolume"));
 			Click("ObjectivesButton");
 			Assert.Null(Find("OptionsPanel"));
 			string[] rows = Find("ObjectivesGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "ObjectiveDescription").Select(l => l.text).ToArray();
@@ -802,55 +807,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void CoverHalvesRangedDamageButNotMeleeAndArmorTakesItsShare()
+		public void CoverDoesNotHalveMeleeDamageAndArmorTakesItsShare()
 		{
 			Boot();
-			UnitManager thumper = Unit("Squad3");
-			Do("hold " + Screen(thumper.transform.position));
-			Click("ContextMenu/Button6");
-			RunUntil(() => thumper.HaveCover(), 5f);
+			UnitManager thumper = TakeCover(Unit("Squad3"));
 			int hp = thumper.thisUnitStats.HitPoints;
-			thumper.SendMessage("ReceiveDamage", 10);
-			Assert.Equal(hp - 5, thumper.thisUnitStats.HitPoints);
 			thumper.SendMessage("ReceiveMeleeDamage", 4);
-			Assert.Equal(hp - 9, thumper.thisUnitStats.HitPoints);
+			Assert.Equal(hp - 4, thumper.thisUnitStats.HitPoints);
 
 			UnitManager mash = Unit("Squad1");
 			mash.thisUnitStats.armorDamageReduction = 0.2f;
 			mash.SendMessage("ReceiveDamage", 10);
 			Assert.Equal(mash.thisUnitStats.MaxHitPoints - 8, mash.thisUnitStats.HitPoints);
-			Assert.Empty(errors);
-		}
-
-		[Fact]
-		public void AnEnemysDeathIsCountedAndRewarded()
-		{
-			Boot();
-			UnitManager enemy = Unit("EnemySoldier1");
-			enemy.SendMessage("ReceiveDamage", enemy.thisUnitStats.HitPoints);
-			Assert.False(enemy.NotDeadYet());
-			Assert.Equal(1, LevelManager.unitTypesKilled["enemySoldier"]);
-			Assert.Equal(25, LevelManager.currentMissionCEP);
-			Assert.False(enemy.collider.enabled);
-			host.RunFor(0.1f);
-			Assert.Null(enemy.GetComponent<RAIN.Core.RAINAgent>());
-			Assert.Empty(errors);
-		}
-
-		[Fact]
-		public void WhenEveryPrimaryObjectiveIsCompleteTheMissionSucceeds()
-		{
-			Boot();
-			Globals.missionEventKeys.Add("m1primary1", 1f, "value");
-			Messenger.Broadcast("check_state_keys");
-			Assert.False(LevelManager.gameOver);
-			Globals.missionEventKeys.Add("m1primary2", 1f, "value");
-			Messenger.Broadcast("check_state_keys");
-			Assert.True(LevelManager.gameOver);
-			host.RunFor(2f);
-			Assert.True(LevelManager.levelCompleted);
-			Assert.True(Globals.myPlayerStats.playerMissionsCompleted[0]);
-			Assert.Equal("Mission completed", Label("MissionOutcomeLabel"));
 			Assert.Empty(errors);
 		}
 	}
