@@ -146,7 +146,7 @@ namespace Game.Tests
 			Do("click TutorialMessageOkButton");
 			Do("click FireMissileButton");
 			Assert.Equal("3", Text("MissileQuantity"));
-			Assert.Equal("Out of missiles. Raise your shields while you wait for a resupply.", Text("TutorialMessageLabel"));
+			Assert.Equal("Missiles cannot be fired while your shields are up.", Text("TutorialMessageLabel"));
 			Do("click TutorialMessageOkButton");
 			host.RunFor(0.5f);
 
