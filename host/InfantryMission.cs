@@ -223,7 +223,7 @@ namespace Host
 			smokeQuality.action = PlatformActions.disable;
 			smokeQuality.minimumQualityLevel = 3;
 			GameObject lamp = Marker("BunkerLamp", new Vector3(0f, 3.5f, 27f));
-			lamp.AddComponent<Light>().color = new Color(1f, 0.8f, 0.5f, 1f);
+			lamp.AddComponent<Light>();
 			QualityLevelActiveControl lampQuality = lamp.AddComponent<QualityLevelActiveControl>();
 			lampQuality.action = PlatformActions.disable;
 			lampQuality.minimumQualityLevel = 2;

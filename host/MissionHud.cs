@@ -194,10 +194,15 @@ namespace Host
 			Child(objectives, "ObjectivesGrid").AddComponent<UIGrid>().arrangement = UIGrid.Arrangement.Vertical;
 			Button(objectives, "MissionObjectivesOkButton", null, "HideObjectivesPanel", "buttonOK", true, new Vector3(0f, -300f), new Vector2(120f, 50f));
 
-			// the help box
+			// the help box: the touch help, or the keyboard and mouse help
 			GameObject help = Child(anchor, "HelpBox");
 			help.AddComponent<UIPanel>();
-			Localized(help, "HelpLabel", "helpText", Vector3.zero);
+			ControlsTypeActiveControl touchHelp = Localized(help, "HelpLabel", "helpText", Vector3.zero).gameObject.AddComponent<ControlsTypeActiveControl>();
+			touchHelp.action = PlatformActions.destroy;
+			touchHelp.controlTypes = new System.Collections.Generic.List<ControlTypes> { ControlTypes.KeyboardMouse };
+			ControlsTypeActiveControl keyboardHelp = Label(help, "KeyboardHelpLabel", "Drag from a squad member to move or attack; hold Ctrl and drag to select several.").gameObject.AddComponent<ControlsTypeActiveControl>();
+			keyboardHelp.action = PlatformActions.destroy;
+			keyboardHelp.controlTypes = new System.Collections.Generic.List<ControlTypes> { ControlTypes.Touchscreen };
 			Button(help, "HelpBoxOkButton", null, "HideHelpPanel", "buttonOK", true, new Vector3(0f, -300f), new Vector2(120f, 50f));
 
 			// the selection dialog

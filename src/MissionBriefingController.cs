@@ -33,6 +33,7 @@ public class MissionBriefingController : MonoBehaviour {
 			briefingAudio.Stop();
 			Resources.UnloadAsset(briefingAudio.clip);
 			menuMusicAudio.volume+=0.6f;
+			SendMessageUpwards("DeactivateObjectivesUI");
 		}
 	}
 

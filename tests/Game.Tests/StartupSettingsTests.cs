@@ -8,46 +8,24 @@ namespace Game.Tests
 	/// <summary>Jobs 6-8: quality and platform gating, music, leaderboards and achievements.</summary>
 	public class StartupSettingsTests : EngineTest
 	{
-		static void StartGlobals()
-		{
-			UnityEngine.Object.Instantiate(Engine.BuildAsset(Prefabs.Globals));
-			Engine.Step();
-		}
-
-		static GameObject Gated<T>(string name, System.Action<T> setup) where T : MonoBehaviour
-		{
-			GameObject go = new GameObject(name);
-			setup(go.AddComponent<T>());
-			return go;
-		}
-
 		[Fact]
 		public void SceneObjectsAreGatedByQualityControlsAndPlatform()
 		{
 			PlayerPrefs.SetInt("quality", 2);
 			PlayerPrefs.SetInt("controls", (int)ControlTypes.KeyboardMouse);
-			StartGlobals();
-			Material alternate = new Material(Shader.Find("Mobile/Diffuse"));
-			Engine.RegisterScene("Gated", () =>
-			{
-				Gated<QualityLevelActiveControl>("Fancy", c => { c.action = PlatformActions.disable; c.minimumQualityLevel = 3; });
-				Gated<QualityLevelActiveControl>("Plain", c => { c.action = PlatformActions.disable; c.minimumQualityLevel = 2; });
-				Gated<ControlsTypeActiveControl>("TouchHint", c => { c.action = PlatformActions.destroy; c.controlTypes = new System.Collections.Generic.List<ControlTypes> { ControlTypes.KeyboardMouse }; });
-				Gated<PlatformActiveControl>("DesktopOnly", c => { c.action = PlatformActions.disable; c.platforms = new System.Collections.Generic.List<PlatformTypes> { PlatformTypes.AndroidTablet }; });
-				GameObject ground = new GameObject("Ground");
-				MeshRenderer r = ground.AddComponent<MeshRenderer>();
-				Gated<PlatformAlternateMaterial>("GroundSwap", c => { c.platforms = new System.Collections.Generic.List<PlatformTypes> { PlatformTypes.AndroidPhone }; c.targetRenderer = r; c.alternateMaterial = alternate; });
-				new GameObject("EditorOnly").AddComponent<DestroyOnLoad>();
-			});
-			Engine.LoadNow("Gated");
-			Engine.Step();
+			var host = new GameHost();
+			host.Boot("Mission01");
+			host.RunFor(2f);
 
-			Assert.Null(GameObject.Find("Fancy"));
-			Assert.NotNull(GameObject.Find("Plain"));
-			Assert.Null(GameObject.Find("TouchHint"));
-			Assert.Null(GameObject.Find("DesktopOnly"));
-			Assert.Same(alternate, GameObject.Find("Ground").renderer.sharedMaterial);
-			Assert.Null(GameObject.Find("EditorOnly"));
+			Assert.Null(GameObject.Find("BunkerSmoke"));
+			Assert.NotNull(GameObject.Find("BunkerLamp"));
+			Assert.Null(GameObject.Find("HeatHaze"));
+			Assert.Equal("Mobile/Diffuse", GameObject.Find("BunkerWallWest").renderer.sharedMaterial.shader.name);
+			Assert.Null(GameObject.Find("CameraLimitsGuide"));
+			host.Execute("click PauseButton");
+			host.Execute("click HelpButton");
+			Assert.NotNull(GameObject.Find("KeyboardHelpLabel"));
+			Assert.Null(GameObject.Find("HelpLabel"));
 		}
 
 		[Fact]
@@ -75,7 +53,7 @@ namespace Game.Tests
 
 			Messenger<float>.Broadcast("music_volume", 0.3f);
 			Assert.Equal(0.3f, battle.volume);
-			Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVolume"));
+			Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVolume", 0.5f));
 			Messenger<bool>.Broadcast("music_pause", true);
 			Assert.False(battle.isPlaying);
 		}
@@ -89,7 +67,7 @@ namespace Game.Tests
 
 			Restart();
 			StatsManager.Instance.AddAchievementProgress(Achievements.GROUND_WARFARE, 2);
-			int[] progress = Storage.Deserialize<int[]>(PlayerPrefs.GetString("ap"));
+			int[] progress = Storage.Deserialize<int[]>(PlayerPrefs.GetString("ap", string.Empty));
 			Assert.Equal(5, progress[(int)Achievements.GROUND_WARFARE]);
 			Assert.Equal(14, progress.Length);
 
