@@ -19,7 +19,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public class AsyncOperation : YieldInstruction
 	{
@@ -28,7 +27,6 @@ namespace UnityEngine
 		public bool isDone { get { return doneValue; } }
 		public float progress { get { return doneValue ? 1f : progressValue; } }
 		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 		internal override bool KeepWaiting { get { return !doneValue; } }
 	}
 
@@ -61,7 +59,6 @@ namespace UnityEngine
 
 		internal static bool BuildingAsset { get { return assetDepth > 0; } }
 		internal static IEnumerable<GameObject> SceneObjects() { return sceneObjects.Where(g => !g.destroyed).ToList(); }
-		internal static IEnumerable<string> ScenesRegistered { get { return sceneNames; } }
 
 		// ---- registry filled by the start program ----
 		public static void RegisterScene(string name, Action build)
@@ -70,7 +67,6 @@ namespace UnityEngine
 			sceneBuilders[name] = build;
 		}
 		public static void RegisterPrefab(string path, Func<GameObject> build) { prefabBuilders[path] = build; prefabs.Remove(path); }
-		public static bool HasPrefab(string path) { return prefabBuilders.ContainsKey(path); }
 		public static IEnumerable<string> PrefabPaths { get { return prefabBuilders.Keys; } }
 		internal static GameObject LoadPrefab(string path)
 		{
@@ -129,11 +125,6 @@ namespace UnityEngine
 			return found;
 		}
 		static readonly Dictionary<string, Type> typeCache = new Dictionary<string, Type>();
-		internal static bool TypeHasName(Type t, string name)
-		{
-			for (; t != null; t = t.BaseType) if (t.Name == name) return true;
-			return false;
-		}
 
 		// ---- life cycle ----
 		internal static void ComponentAdded(Component c)
@@ -364,7 +355,6 @@ namespace UnityEngine
 			invokes.Add(new InvokeEntry { owner = owner, name = name, due = Time.time + delay, repeat = repeat });
 		}
 		internal static void CancelInvoke(MonoBehaviour owner, string name) { invokes.RemoveAll(i => i.owner == owner && (name == null || i.name == name)); }
-		internal static bool IsInvoking(MonoBehaviour owner, string name) { return invokes.Any(i => i.owner == owner && (name == null || i.name == name)); }
 
 		static void RunInvokes()
 		{
@@ -485,12 +475,6 @@ namespace UnityEngine
 		{
 			foreach (Behaviour b in LiveBehaviours()) Messages.CallLifeCycle(b, "OnApplicationQuit");
 			QuitRequested = true;
-		}
-
-		/// <summary>Sends OnApplicationFocus/OnApplicationPause to every live script, as the device would.</summary>
-		public static void SendApplicationMessage(string method, bool value)
-		{
-			foreach (Behaviour b in LiveBehaviours()) Messages.Call(b, Messages.FindMethod(b.GetType(), method, value), value);
 		}
 	}
 }

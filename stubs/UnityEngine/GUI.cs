@@ -9,17 +9,7 @@ namespace UnityEngine
 	{
 		public string name = "";
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { if (other != null) name = other.name; }
 		public static implicit operator GUIStyle(string str) { return new GUIStyle { name = str }; }
-	}
-
-	public class GUIContent
-	{
-		public string text = "";
-		public Texture image;
-		public GUIContent() { }
-		public GUIContent(string text) { this.text = text; }
-		public GUIContent(Texture image) { this.image = image; }
 	}
 
 	public static class GUI
@@ -60,16 +50,11 @@ namespace UnityEngine
 		}
 
 		public static void Label(Rect position, string text) { Record("label", text); }
-		public static void Label(Rect position, string text, GUIStyle style) { Record("label", text); }
-		public static void Label(Rect position, Texture image) { Record("label", Text(image)); }
 		public static void Box(Rect position, string text) { if (!string.IsNullOrEmpty(text)) Record("box", text); }
-		public static void Box(Rect position, string text, GUIStyle style) { Box(position, text); }
 		public static void DrawTexture(Rect position, Texture image) { Record("texture", Text(image)); }
 		public static bool Button(Rect position, string text) { return Pressed("button", text); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Pressed("button", text); }
-		public static bool Button(Rect position, Texture image) { return Pressed("button", Text(image)); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return Pressed("button", Text(image)); }
-		public static bool Button(Rect position, GUIContent content) { return Pressed("button", content.text.Length > 0 ? content.text : Text(content.image)); }
 		public static void BeginGroup(Rect position) { }
 		public static void EndGroup() { }
 
@@ -92,7 +77,5 @@ namespace UnityEngine
 		public static void EndArea() { }
 		public static void BeginVertical(params GUILayoutOption[] options) { }
 		public static void EndVertical() { }
-		public static void BeginHorizontal(params GUILayoutOption[] options) { }
-		public static void EndHorizontal() { }
 	}
 }

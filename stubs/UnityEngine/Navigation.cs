@@ -3,7 +3,7 @@
 // destination is ready on the agent's next frame.
 namespace UnityEngine
 {
-	public enum NavMeshPathStatus { PathComplete = 0, PathPartial = 1, PathInvalid = 2 }
+	public enum NavMeshPathStatus { PathComplete = 0 }
 
 	public class NavMeshAgent : Behaviour
 	{
@@ -37,7 +37,6 @@ namespace UnityEngine
 
 		/// <summary>Halts the agent on its path; it keeps the path.</summary>
 		public void Stop() { stopped = true; velocity = Vector3.zero; }
-		public void Resume() { stopped = false; }
 
 		void Update()
 		{

@@ -16,7 +16,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get { return objectName; } set { objectName = value ?? ""; } }
-		public HideFlags hideFlags { get; set; }
 		public int GetInstanceID() { return instanceId; }
 		public override int GetHashCode() { return instanceId; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && destroyed); }
@@ -43,7 +42,6 @@ namespace UnityEngine
 			if (IsNull(obj)) return;
 			obj.DestroyNow();
 		}
-		public static void DestroyObject(Object obj, float t = 0f) { Destroy(obj, t); }
 
 		internal virtual void DestroyNow() { destroyed = true; }
 
@@ -83,9 +81,5 @@ namespace UnityEngine
 				.ToArray();
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] FindSceneObjectsOfType(Type type) { return FindObjectsOfType(type); }
 	}
-
-	[Flags]
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
 		Color[] pixels;
 		public Texture2D(int width, int height) { this.width = width; this.height = height; pixels = new Color[Math.Max(1, width * height)]; }
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-		public Color GetPixel(int x, int y) { return x >= 0 && y >= 0 && x < width && y < height ? pixels[y * width + x] : Color.clear; }
 		public void Apply() { }
 	}
 
@@ -40,34 +39,17 @@ namespace UnityEngine
 		public void SetColor(string propertyName, Color color) { colors[propertyName] = color; }
 		public Color GetColor(string propertyName) { Color c; return colors.TryGetValue(propertyName, out c) ? c : Color.white; }
 		public void SetFloat(string propertyName, float value) { floats[propertyName] = value; }
-		public bool HasProperty(string propertyName) { return colors.ContainsKey(propertyName); }
 	}
 
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
-		public Bounds bounds
-		{
-			get
-			{
-				if (vertices.Length == 0) return new Bounds(Vector3.zero, Vector3.zero);
-				Bounds b = new Bounds(vertices[0], Vector3.zero);
-				foreach (Vector3 v in vertices) b.Encapsulate(v);
-				return b;
-			}
-		}
-		public void RecalculateNormals() { }
-		public void RecalculateBounds() { }
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
 	}
 
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh { get; set; }
-		public Mesh mesh { get { return sharedMesh ?? (sharedMesh = new Mesh()); } set { sharedMesh = value; } }
 	}
 
 	public class Renderer : Component
@@ -76,8 +58,6 @@ namespace UnityEngine
 		Material own;
 		public bool enabled { get; set; } = true;
 		public bool isVisible { get; set; } = true;
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
 		public Material sharedMaterial { get { return shared; } set { shared = value; own = null; } }
 		/// <summary>The object's own copy of its material, made on first use as Unity does.</summary>
 		public Material material
@@ -85,13 +65,11 @@ namespace UnityEngine
 			get { if (own == null && shared != null) own = new Material(shared); return own; }
 			set { own = value; shared = value; }
 		}
-		public Material[] materials { get { return material == null ? new Material[0] : new[] { material }; } set { material = value.FirstOrDefault(); } }
-		public Material[] sharedMaterials { get { return shared == null ? new Material[0] : new[] { shared }; } set { sharedMaterial = value.FirstOrDefault(); } }
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SkinnedMeshRenderer : Renderer { }
-	public class TrailRenderer : Renderer { public float time { get; set; } }
+	public class TrailRenderer : Renderer { }
 	public class LineRenderer : Renderer
 	{
 		Vector3[] positions = new Vector3[0];
@@ -99,27 +77,20 @@ namespace UnityEngine
 		public bool useWorldSpace { get; set; } = true;
 		public void SetVertexCount(int count) { Array.Resize(ref positions, count); }
 		public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-		public Vector3 GetPosition(int index) { return positions[index]; }
-		public int positionCount { get { return positions.Length; } }
 		public void SetColors(Color start, Color end) { startColor = start; endColor = end; }
-		public void SetWidth(float start, float end) { }
 	}
 
 	public class ParticleSystem : Component
 	{
 		public bool enableEmission { get; set; } = true;
 		public bool isPlaying { get; private set; }
-		public bool playOnAwake { get; set; } = true;
 		public void Play() { isPlaying = true; }
-		public void Play(bool withChildren) { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 		public void Clear() { }
 		public void Clear(bool withChildren) { }
 	}
 
 	public class AudioClip : Object
 	{
-		public float length { get; set; } = 1f;
 		public static AudioClip Create(string name) { return new AudioClip { name = name }; }
 	}
 
@@ -129,29 +100,26 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public bool isPlaying { get; private set; }
 		public float time { get; set; }
 		/// <summary>The clips played with PlayOneShot, newest last.</summary>
 		public List<AudioClip> oneShots { get; } = new List<AudioClip>();
 		public void Play() { isPlaying = clip != null; time = 0f; }
-		public void Play(ulong delay) { Play(); }
 		public void Pause() { isPlaying = false; }
 		public void Stop() { isPlaying = false; time = 0f; }
 		public void PlayOneShot(AudioClip clip) { oneShots.Add(clip); }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots.Add(clip); }
 	}
 
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Loop = 2 }
 
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, length = 1f, weight = 1f;
+		public float speed = 1f, time, length = 1f;
 		public bool enabled;
 		public WrapMode wrapMode;
-		public float normalizedTime { get { return length > 0f ? time / length : 0f; } set { time = value * length; } }
 		internal AnimationClip clip;
 	}
 
@@ -224,7 +192,6 @@ namespace UnityEngine
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		public string clipName { get; set; }
 		public bool playAutomatically { get; set; } = true;
-		public WrapMode wrapMode { get; set; }
 		public AnimationState this[string name]
 		{
 			get
@@ -234,9 +201,6 @@ namespace UnityEngine
 				return s;
 			}
 		}
-		public bool isPlaying { get { return states.Values.Any(s => s.enabled); } }
-		public bool IsPlaying(string name) { AnimationState s; return states.TryGetValue(name, out s) && s.enabled; }
-		public bool Play() { return Play(clipName ?? states.Keys.FirstOrDefault() ?? "default"); }
 		public bool Play(string animation)
 		{
 			foreach (AnimationState o in states.Values) o.enabled = false;
@@ -245,11 +209,7 @@ namespace UnityEngine
 			clipName = clipName ?? animation;
 			return true;
 		}
-		public void CrossFade(string animation) { Play(animation); }
-		public void Stop() { foreach (AnimationState s in states.Values) { s.enabled = false; s.time = 0f; } }
-		public void Rewind() { foreach (AnimationState s in states.Values) s.time = 0f; }
 		public void Rewind(string name) { this[name].time = 0f; }
-		public void Sample() { }
 		public IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
 		/// <summary>Adds a clip under a name: playing that name runs the clip's length and sends its events.</summary>
 		public void AddClip(AnimationClip clip, string newName)
@@ -276,7 +236,7 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object { }
 	public class Avatar : Object { }
-	public enum AnimatorCullingMode { AlwaysAnimate = 0, BasedOnRenderers = 1 }
+	public enum AnimatorCullingMode { AlwaysAnimate = 0 }
 
 	/// <summary>Mecanim's animator: parameters by name.</summary>
 	public class Animator : Behaviour
@@ -287,35 +247,25 @@ namespace UnityEngine
 		public Avatar avatar { get; set; }
 		public AnimatorCullingMode cullingMode { get; set; }
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-		public float speed { get; set; } = 1f;
 		public void SetBool(string name, bool value) { parameters[name] = value; }
 		public bool GetBool(string name) { object v; return parameters.TryGetValue(name, out v) && v is bool b && b; }
 		public void SetFloat(string name, float value) { parameters[name] = value; }
-		public void SetFloat(string name, float value, float dampTime, float deltaTime) { parameters[name] = value; }
 		public float GetFloat(string name) { object v; return parameters.TryGetValue(name, out v) && v is float f ? f : 0f; }
-		public void SetInteger(string name, int value) { parameters[name] = value; }
-		public int GetInteger(string name) { object v; return parameters.TryGetValue(name, out v) && v is int i ? i : 0; }
-		public void SetTrigger(string name) { parameters[name] = true; }
 	}
 
 	public class Light : Behaviour
 	{
 		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
 	}
 
 	/// <summary>The camera, with a simple perspective projection for the screen and viewport conversions.</summary>
 	public class Camera : Behaviour
 	{
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
-		public Color backgroundColor { get; set; }
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
@@ -329,8 +279,6 @@ namespace UnityEngine
 			}
 		}
 		public static Camera mainCamera { get { return main; } }
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { return Object.FindObjectsOfType<Camera>().Where(c => c.enabled).ToArray(); } }
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
 		{
@@ -349,7 +297,6 @@ namespace UnityEngine
 			return transform.TransformPoint(new Vector3((position.x - 0.5f) * 2f * position.z * h * aspect, (position.y - 0.5f) * 2f * position.z * h, position.z));
 		}
 		public Vector3 WorldToScreenPoint(Vector3 position) { Vector3 v = WorldToViewportPoint(position); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-		public Vector3 ScreenToWorldPoint(Vector3 position) { return ViewportToWorldPoint(new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z)); }
 		public Vector3 ScreenToViewportPoint(Vector3 position) { return new Vector3(position.x / pixelWidth, position.y / pixelHeight, position.z); }
 		public Ray ViewportPointToRay(Vector3 position)
 		{

@@ -17,10 +17,8 @@ namespace UnityEngine
 		public static float time { get { return timeValue; } }
 		public static float deltaTime { get { return delta; } }
 		public static float unscaledDeltaTime { get { return unscaledDelta; } }
-		public static float smoothDeltaTime { get { return delta; } }
 		public static float timeScale { get; set; } = 1f;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return timeValue; } }
 		public static float realtimeSinceStartup { get { return realTime; } }
 		public static float timeSinceLevelLoad { get { return timeValue - levelLoadTime; } }
 		public static int frameCount { get { return frames; } }
@@ -37,14 +35,13 @@ namespace UnityEngine
 		internal static void ResetClock() { timeValue = realTime = levelLoadTime = delta = unscaledDelta = 0f; frames = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
 	}
 
-	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
+	public enum LogType { Error = 0, Warning = 2, Log = 3, Exception = 4 }
 
 	public static class Debug
 	{
 		static readonly object gate = new object();
 		/// <summary>Every message, as the console shows it; the tests read what the game logged here.</summary>
 		public static event Action<LogType, string> Logged;
-		public static bool isDebugBuild { get { return true; } }
 
 		static void Write(LogType type, object message)
 		{
@@ -58,19 +55,10 @@ namespace UnityEngine
 			}
 		}
 		public static void Log(object message) { Write(LogType.Log, message); }
-		public static void Log(object message, Object context) { Write(LogType.Log, message); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
-		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public enum KeyCode
@@ -88,10 +76,6 @@ namespace UnityEngine
 	{
 		static readonly Queue<KeyCode> queued = new Queue<KeyCode>();
 		static readonly HashSet<KeyCode> down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
-		public static Vector3 mousePosition { get; set; }
-		public static string inputString { get; private set; } = "";
-		public static bool multiTouchEnabled { get; set; }
-		public static int touchCount { get { return 0; } }
 
 		/// <summary>Queues a key press for the next frame.</summary>
 		public static void Press(KeyCode key) { lock (queued) queued.Enqueue(key); }
@@ -117,13 +101,7 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyDown(string name) { return GetKeyDown(Parse(name)); }
 		public static bool GetKey(KeyCode key) { return down.Contains(key); }
-		public static bool GetKey(string name) { return GetKey(Parse(name)); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Parse(name)); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static float GetAxis(string axisName) { return 0f; }
 	}
 
 	/// <summary>PlayerPrefs kept in a file in the data folder (GAME_DATA_DIR), written on each change, so a save survives a restart.</summary>
@@ -178,13 +156,9 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { Set(key, value ?? ""); }
 		public static int GetInt(string key) { return Get(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
-		public static float GetFloat(string key) { return Get(key, 0f); }
 		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
-		public static string GetString(string key) { return Get(key, ""); }
 		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (Values.Remove(key)) Write(); }
-		public static void DeleteAll() { Values.Clear(); Write(); }
 		public static void Save() { Write(); }
 	}
 
@@ -193,7 +167,6 @@ namespace UnityEngine
 		readonly string content;
 		public TextAsset(string text) { content = text ?? ""; }
 		public string text { get { return content; } }
-		public byte[] bytes { get { return Encoding.UTF8.GetBytes(content); } }
 	}
 
 	/// <summary>Resources: prefabs from the start program's registry, text from Assets/Resources, and a blank placeholder for missing art.</summary>
@@ -239,7 +212,6 @@ namespace UnityEngine
 		public static readonly List<string> AudioFolders = new List<string>();
 
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			Type type = systemTypeInstance ?? typeof(Object);
@@ -257,7 +229,6 @@ namespace UnityEngine
 			if (type == typeof(AudioClip) || type == typeof(Object) && AudioFolders.Any(f => path.StartsWith(f))) return Placeholder(path, typeof(AudioClip));
 			return Placeholder(path, type);
 		}
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static Object[] LoadAll(string path, Type systemTypeInstance)
 		{
 			var found = new List<Object>();
@@ -282,8 +253,7 @@ namespace UnityEngine
 		public static Object[] FindObjectsOfTypeAll(Type type) { return Engine.SceneObjects().Where(type.IsInstanceOfType).ToArray<Object>(); }
 	}
 
-	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
 	public static class Application
 	{
@@ -297,24 +267,17 @@ namespace UnityEngine
 				return dir;
 			}
 		}
-		public static string dataPath { get { return Path.GetDirectoryName(Resources.Folder); } }
 		/// <summary>GAME_NETWORK=off makes the device report no connection.</summary>
 		public static NetworkReachability internetReachability
 		{
 			get { return Environment.GetEnvironmentVariable("GAME_NETWORK") == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
 		}
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static int loadedLevel { get { return Engine.LoadedLevel; } }
 		public static string loadedLevelName { get { return Engine.LoadedLevelName; } }
-		public static int levelCount { get { return Engine.ScenesRegistered.Count(); } }
-		public static bool isLoadingLevel { get { return false; } }
 		public static void LoadLevel(string name) { Engine.RequestLoad(name); }
 		public static void LoadLevel(int index) { Engine.RequestLoad(Engine.SceneName(index)); }
 		public static AsyncOperation LoadLevelAsync(string name) { return Engine.RequestLoadAsync(name); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLoadAsync(Engine.SceneName(index)); }
 		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 		public static void Quit() { Engine.Quit(); }
 	}
@@ -324,8 +287,6 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 800;
 		public static float dpi { get; set; } = 160f;
-		public static bool fullScreen { get; set; } = true;
-		public static int sleepTimeout { get; set; }
 	}
 
 	public struct LayerMask
@@ -336,18 +297,15 @@ namespace UnityEngine
 		public static implicit operator int(LayerMask m) { return m.mask; }
 		public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 		public static string LayerToName(int layer) { return layer >= 0 && layer < names.Length ? names[layer] : ""; }
-		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
 	}
 
 	public static class QualitySettings
 	{
-		static int level = 3;
 		public static string[] names { get { return new[] { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" }; } }
-		public static int GetQualityLevel() { return level; }
 		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
-	public enum QualityLevel { Fastest = 0, Fast = 1, Simple = 2, Good = 3, Beautiful = 4, Fantastic = 5 }
+	public enum QualityLevel { Fastest = 0 }
 
 	public static class SystemInfo
 	{
@@ -357,7 +315,7 @@ namespace UnityEngine
 		public static int systemMemorySize { get { return 2048; } }
 	}
 
-	public enum FullScreenMovieControlMode { Full = 0, Minimal = 1, CancelOnInput = 2, Hidden = 3 }
+	public enum FullScreenMovieControlMode { CancelOnInput = 2 }
 	public static class Handheld
 	{
 		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode)
@@ -375,13 +333,10 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 }

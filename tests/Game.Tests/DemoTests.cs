@@ -127,7 +127,7 @@ namespace Game.Tests
 
 			Transform hand = GameObject.Find("Player").transform.Find("RightHand");
 			Play("gui Short_Sword");
-			Assert.Equal("Short_Sword(Clone)", hand.GetChild(0).name);
+			Assert.NotNull(hand.Find("Short_Sword(Clone)"));
 			Play("gui Short_Sword");
 			Assert.Equal(0, hand.childCount);
 		}

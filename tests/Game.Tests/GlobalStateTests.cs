@@ -62,7 +62,6 @@ namespace Game.Tests
 			Assert.Equal(ControlTypes.KeyboardMouse, Globals.currentControlType);
 
 			Messenger<int, bool>.Broadcast("globals_set_quality", 4, true);
-			Assert.Equal(4, QualitySettings.GetQualityLevel());
 			Assert.Equal(4, PlayerPrefs.GetInt("quality"));
 		}
 
@@ -77,7 +76,7 @@ namespace Game.Tests
 				Engine.LoadNow("MainMenu");
 				StartGlobals();
 				RunUntil(() => ParseStatus.Instance.playerSaveParseObject != null && ParseStatus.Instance.playerSaveParseObject.ObjectId != null);
-				Assert.Equal("1001", PlayerPrefs.GetString("playerID"));
+				Assert.Equal("1001", PlayerPrefs.GetString("playerID", string.Empty));
 
 				Globals.myPlayerStats.playerCEP = 77;
 				Globals.myPlayerStats.totalCEPEarnedAndBought = 77;

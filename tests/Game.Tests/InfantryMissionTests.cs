@@ -616,7 +616,7 @@ namespace Game.Tests
 			Assert.Equal(25, Globals.myPlayerStats.playerCEP);
 			Assert.True(Globals.myPlayerStats.playerMissionsCompleted[0]);
 			Assert.True(Globals.myPlayerStats.playerMissionsUnlocked[1]);
-			Assert.Equal(25, Storage.Deserialize<PlayerStats>(PlayerPrefs.GetString("player")).playerCEP);
+			Assert.Equal(25, Storage.Deserialize<PlayerStats>(PlayerPrefs.GetString("player", string.Empty)).playerCEP);
 			Assert.Equal(3, Find("EndMissionObjectivesGrid").transform.childCount);
 
 			Click("EndMissionOkButton");
@@ -654,7 +654,7 @@ namespace Game.Tests
 			Assert.True(HUDManager.optionsMenuShowing);
 			Assert.Equal("First Contact", Label("MissionNameLabel"));
 			Do("slide MusicVolumeSlider 0.3");
-			Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVolume"));
+			Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVolume", 0.5f));
 			Click("ObjectivesButton");
 			Assert.Null(Find("OptionsPanel"));
 			string[] rows = Find("ObjectivesGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "ObjectiveDescription").Select(l => l.text).ToArray();

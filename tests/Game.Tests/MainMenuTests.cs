@@ -188,6 +188,7 @@ namespace Game.Tests
 			Assert.Equal("Mission-Select", ui.currentUI);
 			Assert.False(briefing.briefingAudio.isPlaying);
 			Assert.Equal(1f, briefing.menuMusicAudio.volume, 3);
+			Assert.Equal("click: no active object AcceptMissionButton", host.Execute("click AcceptMissionButton"));
 		}
 
 		[Fact]
@@ -296,7 +297,7 @@ namespace Game.Tests
 						System.Threading.Thread.Sleep(10);
 					}
 					Assert.Equal(500, Globals.myPlayerStats.playerCEP);
-					Assert.Contains("\"playerCEP\":500", PlayerPrefs.GetString("player"));
+					Assert.Contains("\"playerCEP\":500", PlayerPrefs.GetString("player", string.Empty));
 					host.RunFor(0.1f);
 					Assert.Equal("500", ui.cepValueLabel.text);
 				}
@@ -316,7 +317,7 @@ namespace Game.Tests
 			Assert.True(Globals.gameDebugMode);
 			Click("DebugMissionUnlockButton");
 			Click("ResetAchievementsButton");
-			Assert.Equal(new int[14], Storage.Deserialize<int[]>(PlayerPrefs.GetString("ap")));
+			Assert.Equal(new int[14], Storage.Deserialize<int[]>(PlayerPrefs.GetString("ap", string.Empty)));
 
 			Click("OptionsBackButton");
 			OpenMissionList();

@@ -124,7 +124,7 @@ namespace Game.Tests
 
 			// a fighter ahead: the Hornet finds it, flies to it and blows it up
 			ShipManager raider = Ship("Raider1");
-			raider.transform.position = ship.transform.position + ship.transform.forward * 25f + ship.transform.right * 8f;
+			raider.transform.position = ship.transform.position + ship.transform.forward * 25f + ship.transform.TransformDirection(Vector3.right) * 8f;
 			Do("click FireMissileButton");
 			Assert.Equal("3", Text("MissileQuantity"));
 			ShipManager missile = Object.FindObjectsOfType<ShipManager>().Single(m => m.name == "HornetMissile(Clone)");
@@ -213,7 +213,7 @@ namespace Game.Tests
 			host.RunFor(3f, () =>
 			{
 				Assert.Equal(tank.transform.eulerAngles.y, hull.eulerAngles.y, 1);
-				bank = Mathf.Max(bank, Mathf.Abs(Mathf.DeltaAngle(0f, hull.eulerAngles.z)));
+				bank = Mathf.Max(bank, Mathf.Min(hull.eulerAngles.z, 360f - hull.eulerAngles.z));
 			});
 			Assert.Equal(UnitMovementStates.Moving, tank.GetComponent<UnitManager>().CurrentUnitMovementState());
 			Assert.InRange(bank, 0.5f, 25f);

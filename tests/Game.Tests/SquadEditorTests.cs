@@ -69,7 +69,7 @@ namespace Game.Tests
 			host.RunFor(1f);
 		}
 
-		static PlayerStats Saved { get { return Storage.Deserialize<PlayerStats>(PlayerPrefs.GetString("player")); } }
+		static PlayerStats Saved { get { return Storage.Deserialize<PlayerStats>(PlayerPrefs.GetString("player", string.Empty)); } }
 
 		[Fact]
 		public void EditingACharacterShowsTheirStatsAndClosingSavesTheChosenWeaponAndItem()

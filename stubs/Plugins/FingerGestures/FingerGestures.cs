@@ -72,26 +72,32 @@ public static class FingerGestures
 		foreach (DragGestureRecognizer r in Live<DragGestureRecognizer>().Where(r => r.IsActive).ToList()) r.Move(position);
 	}
 
-	/// <summary>The dragging finger lifts: OnDragEnd.</summary>
-	public static void EndDrag()
+	/// <summary>Each active recognizer of the kind ends its gesture.</summary>
+	static void End<T>(System.Action<T> end) where T : GestureRecognizer
 	{
-		foreach (DragGestureRecognizer r in Object.FindObjectsOfType<DragGestureRecognizer>().Where(r => r.IsActive).ToList()) r.End();
+		foreach (T r in Object.FindObjectsOfType<T>().Where(r => r.IsActive).ToList()) end(r);
 	}
 
-	/// <summary>Two fingers go down around the position to pinch: OnPinchBegin.</summary>
-	public static bool BeginPinch(Vector2 position)
+	/// <summary>The dragging finger lifts: OnDragEnd.</summary>
+	public static void EndDrag() { End<DragGestureRecognizer>(r => r.End()); }
+
+	/// <summary>Two fingers go down around the position: each recognizer of the kind that takes them begins.</summary>
+	static bool BeginTwoFingers<T>(Vector2 position, System.Action<T> begin) where T : GestureRecognizer
 	{
 		Vector2[] fingers = { position - new Vector2(50f, 0f), position + new Vector2(50f, 0f) };
 		if (!Touchable(fingers)) return false;
 		bool taken = false;
-		foreach (PinchGestureRecognizer r in Live<PinchGestureRecognizer>().ToList())
+		foreach (T r in Live<T>().ToList())
 		{
 			if (r.IsActive || !r.CanBegin(new FingerList(fingers))) continue;
-			r.Begin();
+			begin(r);
 			taken = true;
 		}
 		return taken;
 	}
+
+	/// <summary>Two fingers go down around the position to pinch: OnPinchBegin.</summary>
+	public static bool BeginPinch(Vector2 position) { return BeginTwoFingers<PinchGestureRecognizer>(position, r => r.Begin()); }
 
 	/// <summary>The fingers move apart (positive) or together (negative) by delta: OnPinchMove.</summary>
 	public static void MovePinch(float delta)
@@ -99,25 +105,10 @@ public static class FingerGestures
 		foreach (PinchGestureRecognizer r in Live<PinchGestureRecognizer>().Where(r => r.IsActive).ToList()) r.Move(delta);
 	}
 
-	public static void EndPinch()
-	{
-		foreach (PinchGestureRecognizer r in Object.FindObjectsOfType<PinchGestureRecognizer>().Where(r => r.IsActive).ToList()) r.End();
-	}
+	public static void EndPinch() { End<PinchGestureRecognizer>(r => r.End()); }
 
 	/// <summary>Two fingers go down around the position to turn: OnRotationBegin.</summary>
-	public static bool BeginRotation(Vector2 position)
-	{
-		Vector2[] fingers = { position - new Vector2(50f, 0f), position + new Vector2(50f, 0f) };
-		if (!Touchable(fingers)) return false;
-		bool taken = false;
-		foreach (RotationGestureRecognizer r in Live<RotationGestureRecognizer>().ToList())
-		{
-			if (r.IsActive || !r.CanBegin(new FingerList(fingers))) continue;
-			r.Begin();
-			taken = true;
-		}
-		return taken;
-	}
+	public static bool BeginRotation(Vector2 position) { return BeginTwoFingers<RotationGestureRecognizer>(position, r => r.Begin()); }
 
 	/// <summary>The fingers turn by delta degrees: OnRotationMove.</summary>
 	public static void MoveRotation(float delta)
@@ -125,10 +116,7 @@ public static class FingerGestures
 		foreach (RotationGestureRecognizer r in Live<RotationGestureRecognizer>().Where(r => r.IsActive).ToList()) r.Move(delta);
 	}
 
-	public static void EndRotation()
-	{
-		foreach (RotationGestureRecognizer r in Object.FindObjectsOfType<RotationGestureRecognizer>().Where(r => r.IsActive).ToList()) r.End();
-	}
+	public static void EndRotation() { End<RotationGestureRecognizer>(r => r.End()); }
 }
 
 /// <summary>What the recognizers share: whether a gesture is under way, and a delegate that may turn a new one down.</summary>

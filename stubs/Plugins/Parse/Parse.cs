@@ -14,7 +14,7 @@ namespace Parse
 {
 	public class ParseException : Exception
 	{
-		public enum ErrorCode { OtherCause = -1, ObjectNotFound = 101 }
+		public enum ErrorCode { ObjectNotFound = 101 }
 		public ParseException(ErrorCode code, string message) : base(message) { Code = code; }
 		public ErrorCode Code { get; private set; }
 	}
@@ -144,8 +144,6 @@ namespace Parse
 	/// <summary>The scene component that starts the SDK: here the store needs no keys, so it only says so.</summary>
 	public class ParseInitializeBehaviour : MonoBehaviour
 	{
-		public string applicationID;
-		public string dotnetKey;
 		void Awake() { Debug.Log("Parse initialized (local store in " + Application.persistentDataPath + ")"); }
 	}
 }

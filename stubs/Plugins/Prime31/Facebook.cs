@@ -6,7 +6,7 @@ using OpenKit;
 
 namespace Prime31
 {
-	public enum HTTPVerb { GET, POST, PUT, DELETE }
+	public enum HTTPVerb { GET }
 }
 
 public class Facebook
