@@ -219,7 +219,7 @@ namespace Host
 			return ship;
 		}
 
-		/// <summary>The enemy capital ship: slow and shielded, it steers for the enemies its long-range sensor finds; its turrets turn toward ships they can see.</summary>
+		/// <summary>The enemy capital ship: slow and shielded, it steers for the enemies its long-range sensor finds; its two turrets turn toward and fire at them.</summary>
 		public static GameObject CapitalShip(string name)
 		{
 			UnitStats stats = new UnitStats
@@ -232,14 +232,33 @@ namespace Host
 			ship.GetComponent<ShipManager>().isCapitalShip = true;
 			Shield(ship, 24f);
 			for (int i = 0; i < 2; i++)
-			{
-				GameObject turret = new GameObject("Turret" + (i + 1));
-				turret.transform.parent = ship.transform;
-				turret.transform.localPosition = new Vector3(0f, 3f, i == 0 ? 6f : -6f);
-				turret.AddComponent<MeshRenderer>();
-				turret.AddComponent<AngleTowardsShips>().DetectionRange = 150f;
-			}
+				Turret(ship, "Turret" + (i + 1), new Vector3(0f, 3f, i == 0 ? 6f : -6f));
 			return ship;
+		}
+
+		/// <summary>A gun turret on a capital ship: an AI turret unit (ShipManager gives it a TurretAIHandler) whose sensor finds the player's ship: AngleTowardsShips turns it toward the ship it targets, UseShipWeapon fires once it faces it. It is a part of the ship: the hull takes the hits, its own collider (which ShipManager turns off when the ship dies) stays off.</summary>
+		static void Turret(GameObject ship, string name, Vector3 localPosition)
+		{
+			GameObject turret = new GameObject(name) { layer = LayerEnemyUnit };
+			turret.transform.parent = ship.transform;
+			turret.transform.localPosition = localPosition;
+			turret.AddComponent<BoxCollider>().enabled = false;
+			turret.AddComponent<RAINAgent>();
+			turret.AddComponent<Decoration>();
+			turret.AddComponent<AudioSource>();
+			ShipManager manager = turret.AddComponent<ShipManager>();
+			manager.thisUnitStats = new UnitStats
+			{
+				unitName = name, unitType = UnitTypes.Turret, unitOwner = UnitOwnerTypes.AI, attackRanged = 3, sensorRadius = 60f,
+				unitWeapons = new[] { WeaponModels.GPMG_MachineGun }, unitItems = new ItemModels[0], MaxHitPoints = 40,
+			};
+			manager.weaponBarrelOffset = new Vector3(0f, 0f, 1.5f);
+			turret.AddComponent<UseShipWeapon>();
+			turret.AddComponent<AngleTowardsShips>().DetectionRange = 150f;
+			GameObject sensorObject = new GameObject("Sensor") { layer = LayerSensor };
+			sensorObject.transform.parent = turret.transform;
+			Sensor(sensorObject);
+			turret.AddComponent<MeshRenderer>();
 		}
 
 		/// <summary>The starbase: a set piece with its blinking warning light.</summary>

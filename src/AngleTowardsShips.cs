@@ -1,7 +1,8 @@
 /*
  * Turns this object toward a tracked target and drops the target once a raycast toward it stops
  * hitting that target's own collider. Only TestForVisibilityAndAssignTarget sets a target, using
- * the same sight test, and Update repeats that test every frame or on a timer.
+ * the same sight test, tried each frame on the target of the unit it sits on while it tracks none;
+ * Update repeats that test every frame or on a timer.
  */
 using UnityEngine;
 
@@ -31,6 +32,10 @@ public class AngleTowardsShips : MonoBehaviour {
 	void Update () {
 
 		bool foundTarget = false;
+		BaseManager unit = GetComponent<BaseManager>();
+		if (currentTarget == null && unit != null && unit.CurrentUnitTarget() != null) {
+			TestForVisibilityAndAssignTarget(unit.CurrentUnitTarget().collider);
+		}
 
 		if (currentTarget != null) {
 

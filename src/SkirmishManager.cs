@@ -159,6 +159,7 @@ public class SkirmishManager : MonoBehaviour
 
 			//add a loot crate each wave
 			GameObject newLoot = SkirmishSpawnSystem.GetNextObject(lootCratePrefab, true);
+			newLoot.SendMessage("OrderRevive", true);
 			int lootNode = Random.Range(0, lootSpawnNodes.Length);
 			newLoot.transform.position = lootSpawnNodes[lootNode].position;
 		}

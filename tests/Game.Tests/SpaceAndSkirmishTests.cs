@@ -19,9 +19,9 @@ namespace Game.Tests
 
 		static string Text(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
 
-		static string At(Vector3 world)
+		static string At(Vector3 world, float below = 0f)
 		{
-			Vector3 p = Camera.main.WorldToScreenPoint(world);
+			Vector3 p = Camera.main.WorldToScreenPoint(world) - new Vector3(0f, below, 0f);
 			return p.x.ToString(System.Globalization.CultureInfo.InvariantCulture) + " " + p.y.ToString(System.Globalization.CultureInfo.InvariantCulture);
 		}
 
@@ -162,17 +162,14 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void Job47_FightersAndTheCapitalShipHuntThePlayerTurretsTrackAndTheLightsBlink()
+		public void Job47_FightersAndTheCapitalShipHuntThePlayerAndTheLightsBlink()
 		{
+			UnityEngine.Random.seed = 47;
 			host.Boot("Mission11");
 			host.RunFor(0.5f);
 			ShipManager ship = Ship("Vanguard"), fighter = Ship("Interceptor1"), capital = Ship("Leviathan");
 			Transform model = fighter.transform.Find("Model");
 			Material light = GameObject.Find("WarningLight").GetComponent<Renderer>().material;
-			Transform turret = capital.transform.Find("Turret1");
-			turret.forward = Vector3.right;
-			turret.SendMessage("TestForVisibilityAndAssignTarget", ship.GetComponent<Collider>());
-			float turretOff = Vector3.Angle(turret.forward, ship.transform.position - turret.position);
 			float capitalOff = Vector3.Distance(capital.transform.position, ship.transform.position);
 
 			float lag = 0f, lastAlpha = light.color.a;
@@ -190,11 +187,31 @@ namespace Game.Tests
 			Assert.Equal(ship.transform, fighter.CurrentUnitTarget());
 			Assert.Equal(UnitOrderTypes.Move, capital.CurrentUnitOrder());
 			Assert.True(Vector3.Distance(capital.transform.position, ship.transform.position) < capitalOff - 5f);
-			// the turret has turned toward the ship it saw, the fighter's hull floats behind its moves, the light blinks
-			Assert.True(Vector3.Angle(turret.forward, ship.transform.position - turret.position) < turretOff - 30f);
+			// the fighter's hull floats behind its moves, the light blinks
 			Assert.InRange(lag, 0.05f, 3f);
 			Assert.True(dimmed && flashed);
 			host.RunFor(8f);
+			Assert.True(ship.thisUnitStats.HitPoints < 120);
+		}
+
+		/// <summary>The capital ship's guns are turret units on it: each senses the player's ship, turns toward it and fires at it.</summary>
+		[Fact]
+		public void Job47_TheCapitalShipsTurretsTurnTowardAndFireAtThePlayersShip()
+		{
+			host.Boot("Mission05");
+			host.RunFor(0.5f);
+			SendEnemiesAway("Raider1", "Raider2", "Raider3", "Scout");
+			ShipManager ship = Ship("Vanguard"), capital = Ship("Dreadnought");
+			ship.thisUnitStats.speed = capital.thisUnitStats.speed = 0f;
+			capital.transform.position = ship.transform.position + new Vector3(12f, 0f, 12f);
+			Transform turret = capital.transform.Find("Turret1");
+			turret.forward = Vector3.right;
+			turret.GetComponent<ShipManager>().thisUnitStats.attackRanged = 20;		// every shot hits
+			int shots = 0;
+			Messenger<TracerPackage>.AddListener("particle_tracer_spawn", (Callback<TracerPackage>)(p => { if (p.ownerTransform.parent == turret) shots++; }));
+			host.RunFor(15f);
+			Assert.InRange(Vector3.Angle(turret.forward, ship.transform.position - turret.position), 0f, 10f);
+			Assert.True(shots > 0);
 			Assert.True(ship.thisUnitStats.HitPoints < 120);
 		}
 
@@ -266,6 +283,16 @@ namespace Game.Tests
 			Assert.True(first.NotDeadYet());
 			Assert.Equal(35, first.thisUnitStats.MaxHitPoints);
 			Assert.Equal(2, Active("SupplyCrate").Length);
+
+			// a crate opened in one wave comes back whole in a later one, and a squad member dragged onto it opens it
+			foreach (UnitManager crate in Active("SupplyCrate")) crate.SendMessage("ReceiveDamage", 1000);
+			foreach (UnitManager enemy in skirmish.currentEnemies.ToList()) enemy.SendMessage("ReceiveDamage", 1000);
+			host.RunFor(1f);
+			UnitManager reused = Active("SupplyCrate").Single();
+			Assert.True(reused.NotDeadYet());
+			Do("drag " + At(GameObject.Find("Squad0").transform.position + Vector3.up) + " " + At(reused.transform.position + Vector3.up * 0.5f, 40f));		// the game picks 40 pixels above where a drag ends
+			host.RunFor(10f);
+			Assert.False(reused.gameObject.activeSelf);
 
 			// endless until the squad falls: then the skirmish ends, a quarter of its CEP earned
 			int cep = Globals.myPlayerStats.playerCEP;
