@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's math types (vectors, quaternions, Mathf, Color, Rect, Ray, Bounds, Random): own code with Unity's semantics.
 using System;
 using System.Globalization;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -72,13 +73,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return ToString("F1");
-		}
-
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ y.ToString(format, CultureInfo.InvariantCulture) + ")";
+			return "(" + Mathf.Join("F1", x, y) + ")";
 		}
 	}
 
@@ -298,14 +293,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return ToString("F1");
-		}
-
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ y.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ z.ToString(format, CultureInfo.InvariantCulture) + ")";
+			return "(" + Mathf.Join("F1", x, y, z) + ")";
 		}
 	}
 
@@ -357,15 +345,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return ToString("F1");
-		}
-
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ y.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ z.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ w.ToString(format, CultureInfo.InvariantCulture) + ")";
+			return "(" + Mathf.Join("F1", x, y, z, w) + ")";
 		}
 	}
 
@@ -690,20 +670,15 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return ToString("F1");
-		}
-
-		public string ToString(string format)
-		{
-			return "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ y.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ z.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ w.ToString(format, CultureInfo.InvariantCulture) + ")";
+			return "(" + Mathf.Join("F1", x, y, z, w) + ")";
 		}
 	}
 
 	public static class Mathf
 	{
+		/// <summary>The values in that format, invariant, comma-separated: what the structs' ToString shows.</summary>
+		internal static string Join(string format, params float[] values) { return string.Join(", ", values.Select(v => v.ToString(format, CultureInfo.InvariantCulture))); }
+
 		public const float PI = (float)Math.PI;
 		public const float Infinity = float.PositiveInfinity;
 		public const float Deg2Rad = (float)(Math.PI / 180.0);
@@ -827,15 +802,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return ToString("F3");
-		}
-
-		public string ToString(string format)
-		{
-			return "RGBA(" + r.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ g.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ b.ToString(format, CultureInfo.InvariantCulture) + ", "
-				+ a.ToString(format, CultureInfo.InvariantCulture) + ")";
+			return "RGBA(" + Mathf.Join("F3", r, g, b, a) + ")";
 		}
 	}
 
