@@ -198,6 +198,8 @@ public class CharSelectController : MonoBehaviour {
 		Globals.myPlayerStats.playerCharacters[currentQuad].unitItemSlotsLocked[0] = Item1Button.optionLocked;
 			if(!Item1Button.optionLocked && Item1Button.itemStats != null) 
 				Globals.myPlayerStats.playerCharacters[currentQuad].unitItems[0]= Item1Button.itemStats.itemModel;
+			else if(!Item1Button.optionLocked)
+				Globals.myPlayerStats.playerCharacters[currentQuad].unitItems[0]= ItemModels.Empty;
 			
 
 		// Item 2

@@ -95,6 +95,7 @@ public class Equip : MonoBehaviour {
 		// Reached only when no child matches the mount name, since both other paths return and
 		// leave the list open.
 		open = false;
+		Weapons.Clear();
 	}
 
 }

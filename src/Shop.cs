@@ -298,7 +298,7 @@ public class Shop : MonoBehaviour {
 		ItemOfInterest = (ItemsInfo.DataWithField("name",item))[0];
 		ItemExtraInfo = ItemsInfo.Children(ItemOfInterest.ID)[0];
 		CalculateFinalPrice();
-		qty=0;
+		qty=total=0;
 	}
 
 	void CalculateFinalPrice(){

@@ -54,36 +54,42 @@ namespace SceneExplorer
 		{
 			// Add Command to Post Queue
 			KeyValuePair<ITLGNetworkManager, Command> commandPair = new KeyValuePair<ITLGNetworkManager, Command>( manager, command );
-			m_outgoingCommands.Add( commandPair );
+			lock( m_outgoingCommands )
+			{
+				m_outgoingCommands.Add( commandPair );
+			}
 		}
 
 		// This function returns the next Command from the Queue to be sent to the named Host
 		public Command GetCommandToSend( ITLGNetworkManager manager, string uid )
 		{
 			// Step through all the list items looking for commands addressed for the named host
-			for( int i = 0; i < m_outgoingCommands.Count; i++ )
+			lock( m_outgoingCommands )
 			{
-				KeyValuePair<ITLGNetworkManager, Command> pair = m_outgoingCommands[i];
-				// Managers are compared by reference, so a command goes only to the exact instance
-				// it was queued for.
-				if( pair.Key == manager )
+				for( int i = 0; i < m_outgoingCommands.Count; i++ )
 				{
-					// An empty or null uid takes this manager's first queued command whatever its
-					// uid; otherwise commands for other uids are skipped and stay queued.
-					if( !string.IsNullOrEmpty(uid) )
+					KeyValuePair<ITLGNetworkManager, Command> pair = m_outgoingCommands[i];
+					// Managers are compared by reference, so a command goes only to the exact instance
+					// it was queued for.
+					if( pair.Key == manager )
 					{
-						if( !m_outgoingCommands[i].Value.uid.Equals(uid) )
+						// An empty or null uid takes this manager's first queued command whatever its
+						// uid; otherwise commands for other uids are skipped and stay queued.
+						if( !string.IsNullOrEmpty(uid) )
 						{
-							continue;
+							if( !m_outgoingCommands[i].Value.uid.Equals(uid) )
+							{
+								continue;
+							}
 						}
+						// Remove and return the Command
+						Command command = m_outgoingCommands[i].Value;
+						// For example, with entries (A, x), (B, none), (A, y) as manager and uid, a
+						// call for A with uid y returns the third entry and leaves the first two in
+						// order.
+						m_outgoingCommands.RemoveAt(i);
+						return command;
 					}
-					// Remove and return the Command
-					Command command = m_outgoingCommands[i].Value;
-					// For example, with entries (A, x), (B, none), (A, y) as manager and uid, a
-					// call for A with uid y returns the third entry and leaves the first two in
-					// order.
-					m_outgoingCommands.RemoveAt(i);
-					return command;
 				}
 			}
 			return null;

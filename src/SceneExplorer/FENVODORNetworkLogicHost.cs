@@ -67,10 +67,17 @@ namespace SceneExplorer
                 else
                 {
                     UnityEngine.Debug.Log( "Recycling http listener" );
+                    if( !m_listeners[ endPoint.Port ].m_users.Contains( manager ))
+                    {
+                        m_listeners[ endPoint.Port ].m_users.Add( manager );
+                    }
                 }
-                if( !managers.Contains( manager ))
+                lock( managers )
                 {
-                    managers.Add( manager );
+                    if( !managers.Contains( manager ))
+                    {
+                        managers.Add( manager );
+                    }
                 }
                 if( onSuccess != null )
                 {
@@ -125,7 +132,12 @@ namespace SceneExplorer
                                     }
                                     if( !handled )
                                     {
-                                        foreach( ITLGNetworkManager manager in managers )
+                                        ITLGNetworkManager[] handlers;
+                                        lock( managers )
+                                        {
+                                            handlers = managers.ToArray();
+                                        }
+                                        foreach( ITLGNetworkManager manager in handlers )
                                         {
                                             if( request.Url.LocalPath.ToLower().StartsWith( manager.GetConnectionGuid().ToLower() ))
                                             {
@@ -214,9 +226,12 @@ namespace SceneExplorer
                             System.Action onSuccess, System.Action onFailure )
         {
             UnityEngine.Debug.Log( string.Format( "Disconnect ConnectionGUID={0}", manager.GetConnectionGuid() ));
-            if( managers.Contains( manager ) )
+            lock( managers )
             {
-                managers.Remove( manager );
+                if( managers.Contains( manager ) )
+                {
+                    managers.Remove( manager );
+                }
             }
             if( m_listeners.ContainsKey( endPoint.Port ) && m_listeners[ endPoint.Port ] != null && m_listeners[ endPoint.Port ].m_listener != null )
             {

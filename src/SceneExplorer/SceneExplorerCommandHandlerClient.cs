@@ -690,10 +690,10 @@ namespace SceneExplorer
                                                                     continue;
                                                                 }
 
-                                                                System.Object safeContainer = GetSafeContainer(fi.FieldType, item2.FieldValue);
+                                                                System.Object safeContainer = GetSafeContainer(fi.FieldType.GetElementType(), item2.FieldValue);
                                                                 if (safeContainer != null)
                                                                 {
-                                                                    SetSafeValue(fi.FieldType, safeContainer, arrayObj);
+                                                                    val.SetValue(SetSafeValue(fi.FieldType.GetElementType(), safeContainer, arrayObj), index);
                                                                 }
 
                                                             }
@@ -703,7 +703,7 @@ namespace SceneExplorer
                                             }
                                             else
                                             {
-                                                CommandSendComponentDetails.FieldItem item2 = JsonToObject<CommandSendComponentDetails.FieldItem>(item.FieldValue);
+                                                CommandSendComponentDetails.FieldItem item2 = item;
                                                 if (item2.FieldName != fi.Name)
                                                 {
                                                     Debug.LogError(string.Format("FieldName mistmatch {0} != {1}", item2.FieldName, fi.Name));
@@ -718,6 +718,7 @@ namespace SceneExplorer
 
                                                 if (string.IsNullOrEmpty(item2.FieldValue))
                                                 {
+                                                    fieldIndex++;
                                                     continue;
                                                 }
 
@@ -730,7 +731,7 @@ namespace SceneExplorer
                                                 System.Object safeContainer = GetSafeContainer(fi.FieldType, item2.FieldValue);
                                                 if (safeContainer != null)
                                                 {
-                                                    System.Object restored = SetSafeValue(fi.FieldType, safeContainer, obj);
+                                                    System.Object restored = SetSafeValue(fi.FieldType, safeContainer, fi.GetValue(obj));
                                                     if (restored != null)
                                                     {
                                                         fi.SetValue(obj, restored);
@@ -808,10 +809,10 @@ namespace SceneExplorer
                                                                 continue;
                                                             }
 
-                                                            System.Object safeContainer = GetSafeContainer(pi.PropertyType, item2.PropertyValue);
+                                                            System.Object safeContainer = GetSafeContainer(pi.PropertyType.GetElementType(), item2.PropertyValue);
                                                             if (safeContainer != null)
                                                             {
-                                                                SetSafeValue(pi.PropertyType, safeContainer, arrayObj);
+                                                                val.SetValue(SetSafeValue(pi.PropertyType.GetElementType(), safeContainer, arrayObj), index);
                                                             }
 
                                                         }
@@ -849,7 +850,7 @@ namespace SceneExplorer
                                             System.Object safeContainer = GetSafeContainer(pi.PropertyType, item.PropertyValue);
                                             if (safeContainer != null)
                                             {
-                                                System.Object restored = SetSafeValue(pi.PropertyType, safeContainer, obj);
+                                                System.Object restored = SetSafeValue(pi.PropertyType, safeContainer, pi.GetValue(obj, null));
                                                 if (restored != null && pi.CanWrite)
                                                 {
                                                     pi.SetValue(obj, restored, null);

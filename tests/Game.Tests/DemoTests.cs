@@ -99,7 +99,9 @@ namespace Game.Tests
 		public void BuyIsRefusedWithoutEnoughGold()
 		{
 			OpenShop();
-			string screen = Play("gui Great Axe", "gui ", "gui Buy item");
+			// a quantity raised on one item, then another chosen: the total starts again at 0
+			Assert.DoesNotContain("label: 150", Play("gui ", "gui Great Axe"));
+			string screen = Play("gui ", "gui Buy item");
 			Assert.Contains("label: Price: 675", screen);
 			Assert.Contains("label: 0/1", screen);
 			Assert.Equal(600, Gold);

@@ -150,6 +150,84 @@ namespace Game.Tests
 			Assert.Equal(1, log.Skip(logged).Count(m => m == "Creating New Player"));
 		}
 
+		/// <summary>Lists the component's object and asks for the component's details.</summary>
+		CommandSendComponentDetails Details(Component component)
+		{
+			var request = new CommandRequestComponentDetails { InstanceId = component.gameObject.GetInstanceID(), ComponentId = component.GetInstanceID() };
+			Ask("CommandRequestComponents", new CommandRequestComponents { InstanceId = request.InstanceId }.ConvertToJSON(), "CommandSendComponents");
+			return new CommandSendComponentDetails(Ask("CommandRequestComponentDetails", request.ConvertToJSON(), "CommandSendComponentDetails"));
+		}
+
+		/// <summary>Sends the details back, as the window does with its changes, and runs until they show.</summary>
+		void SendBack(CommandSendComponentDetails details, Func<bool> applied)
+		{
+			window.SendCommand(window, new Command { command = "CommandSendComponentDetails", innerJSON = details.ConvertToJSON(), uid = SceneExplorerCommon.GetUID() });
+			RunUntil(applied);
+		}
+
+		static string Moved(string safeTransform, Vector3 to)
+		{
+			SafeTransform moved = JsonMapper.ToObject<SafeTransform>(safeTransform);
+			moved.localPosition.ToSafeObject(to);
+			return JsonMapper.ToJson(moved);
+		}
+
+		[Fact]
+		public void ChangedTransformFieldsPropertiesAndArrayElementsSentBackMoveTheirObjects()
+		{
+			new GameHost().Boot("Skirmish01");
+			GameObject.Find("SceneExplorer").GetComponent<SceneExplorerNetworkManager>().connectionGuid = window.Path;
+			Engine.Step();
+			client.Connect(managers, window, endPoint, () => connected = true, () => lost = true, null);
+			Ask("CommandRequestSceneHierarchy", new CommandRequestSceneHierarchy().ConvertToJSON(), "CommandSendSceneHierarchy");
+
+			// the camera manager's fields: three transforms, an empty one (no quality chooser), then more
+			CameraControlManager camera = GameObject.Find("Main Camera").GetComponent<CameraControlManager>();
+			CommandSendComponentDetails details = Details(camera);
+			CommandSendComponentDetails.FieldItem offset = details.Fields.Single(f => f.FieldName == "cameraOffsetTransform");
+			offset.FieldValue = Moved(offset.FieldValue, new Vector3(11f, 0f, 12f));
+			offset.HasChanged = true;
+			CommandSendComponentDetails.PropertyItem own = details.Properties.Single(p => p.PropertyName == "transform");
+			own.PropertyValue = Moved(own.PropertyValue, new Vector3(0f, 21f, -22f));
+			own.HasChanged = true;
+			SendBack(details, () => camera.cameraOffsetTransform.localPosition == new Vector3(11f, 0f, 12f) && camera.transform.localPosition == new Vector3(0f, 21f, -22f));
+
+			// the terrain collider's properties: an empty one (no rigidbody attached) comes before its transform
+			BoxCollider ground = GameObject.Find("Terrain").GetComponent<BoxCollider>();
+			details = Details(ground);
+			own = details.Properties.Single(p => p.PropertyName == "transform");
+			own.PropertyValue = Moved(own.PropertyValue, new Vector3(1f, -2f, 3f));
+			own.HasChanged = true;
+			SendBack(details, () => ground.transform.localPosition == new Vector3(1f, -2f, 3f));
+
+			// an element of the skirmish's spawn nodes
+			SkirmishManager skirmish = GameObject.Find("SkirmishManager").GetComponent<SkirmishManager>();
+			details = Details(skirmish);
+			CommandSendComponentDetails.FieldItem nodes = details.Fields.Single(f => f.FieldName == "spawnNodes");
+			SafeArray array = JsonMapper.ToObject<SafeArray>(nodes.FieldValue);
+			var first = JsonMapper.ToObject<CommandSendComponentDetails.FieldItem>(array.safeItems[0]);
+			first.FieldValue = Moved(first.FieldValue, new Vector3(5f, 0f, 6f));
+			first.HasChanged = true;
+			array.safeItems[0] = JsonMapper.ToJson(first);
+			nodes.FieldValue = JsonMapper.ToJson(array);
+			SendBack(details, () => skirmish.spawnNodes[0].localPosition == new Vector3(5f, 0f, 6f));
+		}
+
+		[Fact]
+		public void AnExplorerJoiningAnotherOnItsPortStillAnswersWhenTheFirstGoes()
+		{
+			GameObject first = GameObject.Find("SceneExplorer");
+			SceneExplorerNetworkManager second = new GameObject("SecondExplorer").AddComponent<SceneExplorerNetworkManager>();
+			second.endPoint.Port = port;
+			second.connectionGuid = window.Path;
+			Engine.Step();
+			UnityEngine.Object.Destroy(first);
+			Engine.Step();
+			client.Connect(managers, window, endPoint, () => connected = true, () => lost = true, null);
+			var hierarchy = new CommandSendSceneHierarchy(Ask("CommandRequestSceneHierarchy", new CommandRequestSceneHierarchy().ConvertToJSON(), "CommandSendSceneHierarchy"));
+			Assert.Contains(hierarchy.GameObjects, g => g.Name == "SecondExplorer");
+		}
+
 		[Fact]
 		public void ARequestWithoutACommandOrForAnotherPathGetsNoCommand()
 		{

@@ -140,6 +140,22 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AFirstItemSlotLeftEmptyIsSavedEmpty()
+		{
+			Boot();
+			Globals.myPlayerStats.playerCEP = 100;
+			Globals.myPlayerStats.playerCharacters[0].unitItemSlotsLocked[0] = true;
+			EditCrater();
+			CloseDialog();
+			Click("ItemSlot1");
+			Click("ItemSlotYes");
+			Assert.Equal("item_null", GameObject.Find("ItemSlot1/Icon").GetComponent<UISprite>().spriteName);
+			CloseEdit();
+			Assert.False(Saved.playerCharacters[0].unitItemSlotsLocked[0]);
+			Assert.Equal(ItemModels.Empty, Saved.playerCharacters[0].unitItems[0]);
+		}
+
+		[Fact]
 		public void AnUnlockCostingMoreCEPThanThePlayerHasIsRefused()
 		{
 			Boot();
