@@ -182,6 +182,8 @@ namespace Host
 			Button(options, "ContinueButton", null, "ToggleOptionsMenu", "buttonContinue", true, new Vector3(0f, 100f), new Vector2(300f, 60f));
 			Button(options, "ObjectivesButton", null, "ShowObjectivesPanel", "buttonObjectives", true, new Vector3(0f, 30f), new Vector2(300f, 60f));
 			Button(options, "HelpButton", null, "ShowHelpPanel", "buttonHelp", true, new Vector3(0f, -40f), new Vector2(300f, 60f));
+			// the pause-orders option: HUDManager sets itself as the receiver
+			Button(options, "PauseOrdersModeCheckbox", null, null, "Pause for orders", false, new Vector3(0f, -110f), new Vector2(300f, 60f)).AddComponent<UICheckbox>().functionName = "TogglePauseOrdersMode";
 			Button(options, "EndMissionButton", null, "EndMission", "buttonEndMission", true, new Vector3(0f, -180f), new Vector2(300f, 60f));
 			GameObject music = Child(options, "MusicVolumeSlider", new Vector3(0f, -250f));
 			music.AddComponent<BoxCollider>().size = new Vector3(300f, 40f, 1f);

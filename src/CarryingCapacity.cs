@@ -24,6 +24,7 @@ public class CarryingCapacity : UnitBehavior
 		if (MyManager == null)
         {
             Debug.Log("Warning No BaseManager on " + gameObject.name);
+            return;
         }
 		MyManager.BehaviorUpdate += UnitBehaviorUpdate;
 
@@ -49,7 +50,7 @@ public class CarryingCapacity : UnitBehavior
 		// let passengers disembark
 		for(int i = 0; i < passengers.size; i++)
 		{
-			Disembark(passengers[i], disembarkPoints[i]);
+			Disembark(passengers[i], disembarkPoints[i % disembarkPoints.Length]);
 		}
 		passengers.Clear();
 
@@ -116,7 +117,7 @@ public class CarryingCapacity : UnitBehavior
 				
 				// add sensors to AI units for aggro
 				var sensor = thisTransform.Find("Sensor").GetComponent<RAIN.Sensors.SphereSensor>();
-	            if (sensor != null)
+	            if (sensor != null && AI != null)
 	            {
 	                sensor.gameObject.SetActive(true);
 	                AI.mySensor = sensor;

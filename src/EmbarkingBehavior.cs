@@ -12,6 +12,7 @@ public class EmbarkingBehavior : UnitBehavior
         if (MyManager == null)
         {
             Debug.Log("Warning No BaseManager on " + gameObject.name);
+            return;
         }
         MyManager.BehaviorUpdate += UnitBehaviorUpdate;
     }
@@ -30,7 +31,7 @@ public class EmbarkingBehavior : UnitBehavior
 	
     protected override void UnitBehaviorUpdate(object sender, int bubble)
     {
-        if (MyManager != null && MyManager.NotDeadYet() && (MyManager.CurrentUnitOrder() == UnitOrderTypes.Mount))
+        if (MyManager != null && MyManager.NotDeadYet() && (MyManager.CurrentUnitOrder() == UnitOrderTypes.Mount) && MyManager.CurrentUnitTarget() != null)
         {
 	        switch (MyManager.CurrentUnitActionState())
 	        {

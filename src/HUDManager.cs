@@ -189,6 +189,9 @@ public class HUDManager : MonoBehaviour
 	
 			// the options panel
 			optionsPanel = GameObject.Find ("OptionsPanel");
+			pauseOrdersModeCheckbox = optionsPanel.transform.Find ("PauseOrdersModeCheckbox").GetComponent<UICheckbox> ();
+			pauseOrdersModeCheckbox.eventReceiver = gameObject;
+			pauseOrdersModeCheckbox.isChecked = Globals.pauseOrdersMode;
 			optionsPanel.SetActive (false);
 			
 			// header
@@ -898,7 +901,7 @@ public class HUDManager : MonoBehaviour
 		endMissionOutcomeLabel.Localize ();
 		
 		// reposition grid
-		missionObjecivesGrid.Reposition ();
+		endMissionObjectivesGrid.Reposition ();
 		
 		// set the end mission mode
 		currentEndMissionPanelMode = EndMissionPanelMode.ShowingObjectives;

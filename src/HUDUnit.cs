@@ -117,8 +117,8 @@ public class HUDUnit : MonoBehaviour {
         // Determine the state
         bool isVisible = mPos.z > 0f && mPos.x > 0f && mPos.x < 1f && mPos.y > 0f && mPos.y < 1f;
 
-        // If visibility state changed, we need to activate/deactivate the widgets
-        if (mVisible != isVisible) {
+        // If visibility state changed or the unit got hidden, we need to activate/deactivate the widgets
+        if (mVisible != isVisible || targetUnitStats.hidden) {
             mVisible = isVisible;
 
             if (targetUnitStats.hidden) {
@@ -281,7 +281,7 @@ public class HUDUnit : MonoBehaviour {
                     UIWidget[] widgets = gameObject.GetComponentsInChildren<UIWidget>();
                     
                     foreach (UIWidget w in widgets) {
-                        w.enabled = false;
+                        w.enabled = System.Array.IndexOf(healthBarWidgets, w) >= 0;
                     }
                 }
             }

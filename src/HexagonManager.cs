@@ -129,8 +129,8 @@ public class HexagonManager : MonoBehaviour
 
 		while( open.Count > 0 && emergencyCounter < 500 )
 		{
-			//Expand who has the least cost between itself and the goal
-			Hexagon currentBest = open.OrderBy( v => CostEstimate(v, destination) ).First();
+			//Expand who has the least estimated cost of a path through it to the goal
+			Hexagon currentBest = open.OrderBy( v => f_score[v.bitIndex] ).First();
 			
 			//No more expanding if the current hexagon is the goal
 			//Because we are using a euclidean distance metric as a way to make heuristics, 

@@ -47,6 +47,7 @@ public class LevelManager : MonoBehaviour
 		LevelStats levelStats=GameObject.FindGameObjectWithTag("levelStats").GetComponent<LevelStats>();
 		if(levelStats==null){
 			Debug.LogWarning("WARNING: no level stats found for this scene");
+			return;
 		}else{
 			supportTypeQuantities=new int[3];
 			supportTypeQuantities[0]=levelStats.lightAirstrikeStartQuantity;
@@ -93,7 +94,7 @@ public class LevelManager : MonoBehaviour
 			if(Terrain.activeTerrain!=null){
 				Terrain.activeTerrain.detailObjectDensity=0.0f;
 			}
-			if(Globals.currentMission.missionNumber == 13)
+			if(Globals.currentMission!=null && Globals.currentMission.missionNumber == 13)
 			{
 				QualitySettings.SetQualityLevel((int)QualityLevel.Fastest);
 			}

@@ -40,7 +40,8 @@ public class MissionInteractEvent : MissionEvent
 					t.SendMessage("GoIdle");
 				}
 				FireEvent();
-				Destroy(this.gameObject,eventBroadcastDelay);
+				//destroy only after the delayed broadcast, which the destruction would cancel
+				Destroy(this.gameObject,eventBroadcastDelay+Time.deltaTime);
 			}
 		}
 	}
@@ -55,8 +56,8 @@ public class MissionInteractEvent : MissionEvent
 			UnitStats stats=manager.thisUnitStats;
 			if(stats!=null){
 				if(stats.unitOwner==UnitOwnerTypes.Player){
+					occupyingUnits.Add(other.transform);
 					if(requiredUnitsToOccupy!=null && requiredUnitsToOccupy.Length>0){
-						occupyingUnits.Add(other.transform);
 						//see if all the units are within the proximity
 						int requiredUnitCount=0;
 						foreach(Transform t in requiredUnitsToOccupy){

@@ -109,12 +109,11 @@ public class MoveUnitNavMesh : UnitBehavior
 					{
 						if (currentWaypoint >= myStats.waypoints.Length)
 						{
-							if (myStats.waypoints.Length == 1)
-							{
-								MyManager.SendMessage("GoIdle", SendMessageOptions.DontRequireReceiver);
-							}
+							MyManager.SendMessage("GoIdle", SendMessageOptions.DontRequireReceiver);
 						
 							currentWaypoint = 0;
+							
+							break;
 						}
 						
 						MoveToPos(myStats.waypoints[currentWaypoint]);

@@ -555,6 +555,8 @@ namespace Game.Tests
 			Objective secondary = Globals.currentMission.missionObjectives[2];
 			RunUntil(() => secondary.objectiveCompleted, 5f);
 			Assert.Null(Find("Explosive"));
+			// the charge is disarmed: the squad member stops working on it
+			Assert.Equal(UnitOrderTypes.Idle, thumper.CurrentUnitOrder());
 			Assert.Empty(errors);
 		}
 
@@ -655,6 +657,8 @@ namespace Game.Tests
 			Assert.Equal("First Contact", Label("MissionNameLabel"));
 			Do("slide MusicVolumeSlider 0.3");
 			Assert.Equal(0.3f, PlayerPrefs.GetFloat("musicVolume", 0.5f));
+			Click("PauseOrdersModeCheckbox");
+			Assert.False(Globals.pauseOrdersMode);
 			Click("ObjectivesButton");
 			Assert.Null(Find("OptionsPanel"));
 			string[] rows = Find("ObjectivesGrid").GetComponentsInChildren<UILabel>().Where(l => l.name == "ObjectiveDescription").Select(l => l.text).ToArray();
@@ -682,6 +686,22 @@ namespace Game.Tests
 			Click("SelectionInfoCloseButton");
 			host.RunFor(0.1f);
 			Assert.Null(Find("SelectionInfoPanel(Clone)"));
+			Assert.Empty(errors);
+		}
+
+		/// <summary>In a skirmish a fallen enemy on screen keeps its (empty) health bar.</summary>
+		[Fact]
+		public void AFallenSkirmishEnemyKeepsItsHealthBar()
+		{
+			UnityEngine.Random.seed = 7;
+			host.Boot("Skirmish01");
+			host.RunFor(1f);
+			UnitManager enemy = UnityEngine.Object.FindObjectOfType<SkirmishManager>().currentEnemies[0];
+			HUDUnit hud = UnitHud(enemy);
+			enemy.SendMessage("ReceiveDamage", 1000);
+			host.RunFor(0.1f);
+			Assert.Equal(0f, hud.healthBarSlider.sliderValue);
+			Assert.True(hud.healthBarForeground.enabled && hud.healthBarFrame.enabled);
 			Assert.Empty(errors);
 		}
 
