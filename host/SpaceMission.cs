@@ -215,7 +215,9 @@ namespace Host
 				unitCEPValue = cep, unitWeapons = new[] { WeaponModels.FG45_Rifle }, unitItems = new ItemModels[0], MaxHitPoints = 30,
 			};
 			GameObject ship = Ship(name, stats, new Vector3(2f, 1f, 3f), 1.2f);
-			ship.transform.Find("Model").gameObject.AddComponent<FloatyMovementDelay>().acceleration = 6f;
+			FloatyMovementDelay floaty = ship.transform.Find("Model").gameObject.AddComponent<FloatyMovementDelay>();
+			floaty.acceleration = 6f;
+			floaty.turningAcceleration = 60f;
 			return ship;
 		}
 

@@ -11,15 +11,16 @@ public class FloatyMovementDelay : MonoBehaviour
 	void Start()
 	{
 		oldPosition = transform.position;
+		oldRotation = transform.rotation;
 	}
 
 	void LateUpdate()
 	{
-		transform.localRotation = oldRotation;
+		transform.rotation = oldRotation;
 		transform.position = oldPosition;
 		transform.localPosition = Vector3.Lerp(transform.localPosition, Vector3.zero, acceleration * Time.deltaTime);
 		transform.localRotation = Quaternion.RotateTowards(transform.localRotation, Quaternion.identity, turningAcceleration * Time.deltaTime);
-		oldRotation = transform.localRotation;
+		oldRotation = transform.rotation;
 		oldPosition = transform.position;
 	}
 }

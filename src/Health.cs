@@ -16,14 +16,15 @@ public class Health : UnitBehavior
 	void Start()
 	{
 		MyManager = GetComponent<BaseManager>();
-		thisUnitStats = MyManager.thisUnitStats;
 		thisTransform = transform;
 		currentCover = new BetterList<Cover>();
 		medicCalled = false;
 		if (MyManager == null)
 		{
 			Debug.Log("Warning No BaseManager on " + gameObject.name);
+			return;
 		}
+		thisUnitStats = MyManager.thisUnitStats;
 		if (impactEffect == null)
 		{
 			Debug.LogWarning("WARNING: No prefab on the impact effect for " + gameObject.name);
@@ -75,7 +76,7 @@ public class Health : UnitBehavior
 			{
 				SendMessage("RevealUnit");
 			}
-			if (thisUnitStats.currentShieldHP > 0)
+			if (thisUnitStats.currentShieldHP > 0 && !thisUnitStats.incapacitated)
 			{
 				thisUnitStats.currentShieldHP -= damage;
 				damage = 0; // shield blocks complete damage each time
@@ -89,7 +90,7 @@ public class Health : UnitBehavior
 				combatDamage = combatDamage / 2;
 			}
 			
-			combatDamage = Mathf.FloorToInt(combatDamage * (1 - thisUnitStats.armorDamageReduction));
+			combatDamage = thisUnitStats.incapacitated ? combatDamage : Mathf.FloorToInt(combatDamage * (1 - thisUnitStats.armorDamageReduction));
 			
 			Vector3 effectLocation = thisTransform.position;
 			if (thisUnitStats.unitType == UnitTypes.Turret)

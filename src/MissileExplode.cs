@@ -20,6 +20,7 @@ public class MissileExplode : UnitBehavior
         if (MyManager == null)
         {
             Debug.Log("Warning No BaseManager on " + gameObject.name);
+            return;
         }
         MyManager.BehaviorUpdate += UnitBehaviorUpdate;
     }
@@ -96,7 +97,7 @@ public class MissileExplode : UnitBehavior
 	
 	private void DestroyMissile()
 	{
-		Instantiate(explosionFX, thisTransform.position, new Quaternion());
+		Instantiate(explosionFX, thisTransform.position, Quaternion.identity);
 		
 		Destroy(gameObject);
 	}

@@ -255,8 +255,9 @@ public class ParticleManager : MonoBehaviour
 		}
 		else 
 		{
-			// Turret tracers follow the turret, others the unit root; either way Add throws if the
-			// owner already holds a tracer, so a remove must come between two spawns.
+			// Turret tracers follow the turret, others the unit root; a tracer the owner still holds
+			// (a shot that outlived its cancel) is retired first, as Add throws on a second one.
+			RemoveTracerFire(package.ownerTransform, false);
 			if (package.weaponStats.weaponMountType == WeaponMountTypes.VehicleTurret) 
 			{
 				tracer.transform.parent = package.ownerTransform;

@@ -9,7 +9,7 @@ public class UnitBehavior : MonoBehaviour {
 	{
 		MyManager = GetComponent<BaseManager>();
 		
-		if(MyManager == null) Debug.Log("Warning No BaseManager on "+gameObject.name);
+		if(MyManager == null) { Debug.Log("Warning No BaseManager on "+gameObject.name); return; }
 		
 		MyManager.BehaviorUpdate	+= new BehaviorUpdateEvent(UnitBehaviorUpdate);
 	}

@@ -110,7 +110,7 @@ public class UseDeployTurrets : UseItem {
 		Vector3 position = MyManager.CurrentUnitTargetPosition();
 		GameObject go = null;
 		
-		go = Instantiate(myItemStats.prefab, position, new Quaternion()) as GameObject;
+		go = Instantiate(myItemStats.prefab, position, Quaternion.identity) as GameObject;
 		
 		NGUITools.SetActive(gameObject, false);
 		SendMessageUpwards("PlayAtEaseAnimation", SendMessageOptions.DontRequireReceiver);	

@@ -12,7 +12,7 @@ public class UseJump : UseItem
     private GameObject createdPrefab;
     private bool jumpInProcess;
     private bool jumpMoving;
-    private BetterList<Renderer> disabledRenderers;
+    private BetterList<Renderer> disabledRenderers = new BetterList<Renderer>();
     private ParticleSystem jetflameParticles;
 
     //cooldown
@@ -180,6 +180,7 @@ public class UseJump : UseItem
         {
             jumpInProcess = false;
             jumpMoving = false;
+            launchTimer = 0f;
             gameObject.SetActive(false);
             if (jetflameParticles != null)
             {

@@ -22,6 +22,7 @@ public class UseMelee : UnitBehavior
         if (MyManager == null)
         {
             Debug.Log("Warning No BaseManager on " + gameObject.name);
+            return;
         }
         MyManager.BehaviorUpdate += new BehaviorUpdateEvent(UnitBehaviorUpdate);
     }

@@ -21,6 +21,7 @@ public class UseWeapon : UnitBehavior
         if(MyManager == null)
         {
             Debug.Log("Warning No BaseManager on " + gameObject.name);
+            return;
         }
         MyManager.BehaviorUpdate += UnitBehaviorUpdate;
         thisTransform = transform;
@@ -546,7 +547,7 @@ public class UseWeapon : UnitBehavior
                 }
                 else
                 {
-                    damage = damage - (int)(damage * 0.2f);
+                    damage = damage - (int)(damage * 0.8f);
                 }
             }
             else if(MyManager.currentWeaponStats.weaponType == WeaponTypes.MachineGun || MyManager.currentWeaponStats.weaponType == WeaponTypes.HeavyMachineGun)
@@ -567,7 +568,7 @@ public class UseWeapon : UnitBehavior
             }
 
             ourTarget.SendMessage("ReceiveDamage", damage, SendMessageOptions.DontRequireReceiver);
-            myStats.damageCausedRanged += MyManager.currentWeaponStats.damage;
+            myStats.damageCausedRanged += damage;
         }
     }
 
