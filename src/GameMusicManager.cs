@@ -146,6 +146,7 @@ public class GameMusicManager : MonoBehaviour
         }
         else
         {
+            this.audio.volume = musicVolume;
             this.audio.clip = newMusic;
             this.audio.Play();
         }

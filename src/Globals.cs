@@ -282,6 +282,9 @@ public class Globals : MonoBehaviour {
 			Debug.Log( SystemInfo.deviceModel );
 			Debug.Log( SystemInfo.systemMemorySize );
 		}
+		else {
+			DestroyImmediate( gameObject );
+		}
 		stateKeys = new NORRALINGameKeys();
 		missionEventKeys = new NORRALINGameKeys();
 		objectiveKeys = new NORRALINGameKeys();

@@ -90,7 +90,7 @@ public class MainMenuManager : MonoBehaviour
 	
 	public void LoginToServer(string username, string password)
 	{
-		string formstring = username + "&" + password;
+		string formstring = WWW.EscapeURL(username) + "&" + WWW.EscapeURL(password);
 		StartCoroutine(LoginToServerHTTP(formstring));
 	}
 	
@@ -111,10 +111,10 @@ public class MainMenuManager : MonoBehaviour
 	IEnumerator LoginToServerHTTP(string data)
 	{
 		string[] recievedData = data.Split('&');
-		string url = "http://lobby.example/test/XMLLoginProcess.asp?Submitted=1&Name=";
+		string url = "https://lobby.example/test/XMLLoginProcess.asp?Submitted=1&Name=";
 		url += recievedData[0];
 		url += "&Obfuscated=";
-		url += CoreObfuscatePassword(recievedData[1], recievedData[0]);
+		url += CoreObfuscatePassword(WWW.UnEscapeURL(recievedData[1]), WWW.UnEscapeURL(recievedData[0]));
 		HTTP.Request req = new HTTP.Request("GET", url);
 		
 		//accept cookies?
@@ -143,7 +143,7 @@ public class MainMenuManager : MonoBehaviour
 		//success and no error
 		//now get the reply to see if we have a valid user and CEP value
 		
-		req = new HTTP.Request("GET", "http://lobby.example/test/XMLGetVariables.asp");
+		req = new HTTP.Request("GET", "https://lobby.example/test/XMLGetVariables.asp");
 		req.Send();
 		
 		while (true)
@@ -306,6 +306,10 @@ public class MainMenuManager : MonoBehaviour
 		for(int i = 0; i < itemStringArray.Length; i++)
 		{
 			lineCount ++;
+			if (itemStringArray[i].Trim() == string.Empty)
+			{
+				continue;
+			}
 					
 			string[] splitStrings = itemStringArray[i].Split(splitTilde);
 			DatabaseItem tempDatabaseItem = new DatabaseItem();
@@ -461,7 +465,10 @@ public class MainMenuManager : MonoBehaviour
 		
 		databaseItemGrid.Reposition();
 		
-		PopulateSelectedDatabaseItem(firstItemObject,databaseItemsList[firstItemObject]);
+		if (firstItemObject != null)
+		{
+			PopulateSelectedDatabaseItem(firstItemObject,databaseItemsList[firstItemObject]);
+		}
 	}
 	
 	private void PopulateSelectedDatabaseItem(GameObject selectedObject, DatabaseItem selectedItem)

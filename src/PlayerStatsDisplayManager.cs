@@ -17,6 +17,8 @@ public class PlayerStatsDisplayManager : MonoBehaviour
 	
 	void OnSubmit(string inputText)
 	{
+		currentStats = null;
+		textLabel.text = string.Empty;
 		try
 		{
 			currentStats = Storage.Deserialize<PlayerStats>(inputText);

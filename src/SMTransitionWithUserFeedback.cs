@@ -36,9 +36,10 @@ public class SMTransitionWithUserFeedback : SMFadeTransition {
 		
 		yield return 0;
 		
-		loadingOperation.allowSceneActivation=true;
+		if (loadingOperation != null)
+			loadingOperation.allowSceneActivation=true;
 		
-		while(!loadingOperation.isDone)
+		while(loadingOperation != null && !loadingOperation.isDone)
 			yield return 0;
 		
 		yield return 0;

@@ -176,7 +176,7 @@ public class TCTUIController : MonoBehaviour {
         }
 
         if (Input.GetKeyUp(KeyCode.Escape)) {
-            if (currentUI == "Options-Menu") {
+            if (currentUI == "Options-Menu" && !QualityWindow.activeSelf && !controlsWindow.activeSelf) {
                 OMBack();
             }
             else if (QualityWindow.activeSelf) {

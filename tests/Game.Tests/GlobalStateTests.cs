@@ -48,6 +48,7 @@ namespace Game.Tests
 			Globals.myPlayerStats.playerCEP = 900;
 			UnityEngine.Object.Instantiate(Engine.BuildAsset(Prefabs.Globals));
 			Assert.Equal(900, Globals.myPlayerStats.playerCEP);
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<Globals>());
 
 			Messenger.Broadcast("globals_create_new_player");
 			Assert.Equal(0, Globals.myPlayerStats.playerCEP);

@@ -229,7 +229,10 @@ namespace Game.Tests
 			Assert.Equal((int)SettingsManager.QualityLevel.BestLooking, PlayerPrefs.GetInt("quality"));
 			Assert.False(ui.QualityButtonCheckmarks[1].enabled);
 			Click("GeneralOkButton");
-			Click("QualityCloseButton");
+			// Escape closes the quality window first, then the options
+			host.Execute("key Escape");
+			Assert.Equal("Options-Menu", ui.currentUI);
+			Assert.False(ui.QualityWindow.activeSelf);
 			Click("OptionsBackButton");
 
 			Click("1-StartGame");
@@ -278,6 +281,23 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheDatabaseSkipsBlankLinesAndOpensOnACategoryWithoutUnits()
+		{
+			Boot();
+			ui.mainMenuManager.LODUnitDatabase = new TextAsset(ui.mainMenuManager.LODUnitDatabase.text.Replace("\n", "\n\n") + "\n");
+			Click("3-Database");
+			Assert.Equal(3, GameObject.Find("ItemGrid").GetComponentsInChildren<UILabel>().Count(l => l.name == "ItemNameLabel"));
+
+			Engine.LoadNow("MainMenu");
+			host.RunFor(0.5f);
+			ui = UnityEngine.Object.FindObjectOfType<TCTUIController>();
+			ui.mainMenuManager.LODUnitDatabase = new TextAsset("");
+			Click("3-Database");
+			Assert.True(Shown("CategoryGrid/Aircraft"));
+			Assert.Empty(errors);
+		}
+
+		[Fact]
 		public void LoggingInToTheLobbyTakesTheAccountsCEP()
 		{
 			using (RunningLobby lobby = LobbyServer.Start(0, DataDir))
@@ -300,6 +320,19 @@ namespace Game.Tests
 					Assert.Contains("\"playerCEP\":500", PlayerPrefs.GetString("player", string.Empty));
 					host.RunFor(0.1f);
 					Assert.Equal("500", ui.cepValueLabel.text);
+
+					// a name and a password with an ampersand reach the lobby whole
+					new Lobby.UserStore(DataDir).AddOrUpdate("tom&jerry", "0f994c26fa70381c93482412d76ab55a", 700);
+					Click("5-Login");
+					Assert.Equal("", host.Execute("type UsernameInput tom&jerry"));
+					Assert.Equal("", host.Execute("type PasswordInput cat&mouse"));
+					Click("LoginButton");
+					for (int i = 0; i < 200 && Globals.myPlayerStats.playerCEP != 700; i++)
+					{
+						host.RunFor(Engine.FrameStep);
+						System.Threading.Thread.Sleep(10);
+					}
+					Assert.Equal(700, Globals.myPlayerStats.playerCEP);
 				}
 				finally { Environment.SetEnvironmentVariable("GAME_HTTP_HOSTS", null); }
 			}

@@ -17,6 +17,9 @@ namespace Game.Tests
 			Assert.Equal("", host.Execute("type SaveInput " + save));
 			Assert.Contains("CEP: 250\n", manager.textLabel.text);
 			Assert.Contains("Difficulty (0=Normal,1=Hardcore): 1\n", manager.textLabel.text);
+			// a text that is no save leaves no stats of the one before
+			Assert.Equal("", host.Execute("type SaveInput not a save"));
+			Assert.DoesNotContain("CEP: 250", manager.textLabel.text);
 
 			Assert.Equal("", host.Execute("click ClearButton"));
 			Assert.Equal("", manager.textLabel.text);

@@ -49,6 +49,7 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("MenuMusicManagerPrefab"));
 			AudioSource battle = UnityEngine.Object.FindObjectOfType<GameMusicManager>().audio;
 			Assert.True(battle.isPlaying);
+			Assert.Equal(0.5f, battle.volume);
 			Assert.Contains(battle.clip.name, new[] { "TRIAL BY FIRE", "FORBIDDEN CONFLICT", "DEATH HUNTER", "BLACK ATMOSPHERE" });
 
 			Messenger<float>.Broadcast("music_volume", 0.3f);
