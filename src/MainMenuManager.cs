@@ -163,7 +163,8 @@ public class MainMenuManager : MonoBehaviour
 			yield break;
 		}
 		
-		int userCEP = 0;
+		// stays -1 when the reply holds no userCEP, as when the login was refused and no session is open
+		int userCEP = -1;
 		
 		using (XmlReader reader = XmlReader.Create(new StringReader(req.response.Text)))
 		{
@@ -179,6 +180,11 @@ public class MainMenuManager : MonoBehaviour
 			}
 		}
 		
+		if (userCEP < 0)
+		{
+			ReceiveLoginServerReply("nouser");
+			yield break;
+		}
 		DummyServer(userCEP);
 
 	}

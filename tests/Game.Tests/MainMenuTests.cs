@@ -307,8 +307,21 @@ namespace Game.Tests
 				try
 				{
 					Boot();
+					// a wrong password is refused and keeps the player's CEP
+					Globals.myPlayerStats.playerCEP = 300;
 					Click("5-Login");
 					Assert.Equal("", host.Execute("type UsernameInput demo"));
+					Assert.Equal("", host.Execute("type PasswordInput wrong"));
+					Click("LoginButton");
+					for (int i = 0; i < 200 && !Shown("GeneralDialog"); i++)
+					{
+						host.RunFor(Engine.FrameStep);
+						System.Threading.Thread.Sleep(10);
+					}
+					Assert.Equal(300, Globals.myPlayerStats.playerCEP);
+					Click("GeneralOkButton");
+
+					Click("5-Login");
 					Assert.Equal("", host.Execute("type PasswordInput secret"));
 					Click("LoginButton");
 					for (int i = 0; i < 200 && Globals.myPlayerStats.playerCEP != 500; i++)
