@@ -42,7 +42,7 @@ public class AIHandler : UnitBehavior
     /// </summary>
     protected float     targetFocus = 0;
     
-    private BehaviorUpdateEvent behaviorUpdate;
+    protected BehaviorUpdateEvent behaviorUpdate;
     private float randomSensorCheckTime = 0.5f;
 	
 	void Start()
@@ -51,6 +51,7 @@ public class AIHandler : UnitBehavior
 		if(MyManager == null)
 		{
 			Debug.Log("Warning No BaseManager on "+gameObject.name);
+			return;
 		}
         behaviorUpdate = this.UnitBehaviorUpdate;
         MyManager.BehaviorUpdate += behaviorUpdate;
@@ -162,11 +163,10 @@ public class AIHandler : UnitBehavior
 
 				if(resourceCheckManager != null)//dont have one sense i dont have a manager on. oh well
 				{
-					// This return ends the whole scan, so enemies later in the array are also
-					// skipped this pass.
+					// This skips only this enemy; enemies later in the array are still checked.
 					if(resourceCheckManager.CurrentUnitOrder() == UnitOrderTypes.AttackMelee && resourceCheckManager.CurrentUnitTarget() != thisTransform)
 					{//circumventing the melee mess when misjudged by that unit to continue assaulting another target. that unit is a bit busy
-						return;
+						continue;
 					}
 
 					// Enemies that are attacking, or moving under a move order, are always
@@ -537,6 +537,6 @@ public class AIHandler : UnitBehavior
     {
         // Removes the same delegate instance that Start added, so this component stops receiving
         // updates once destroyed.
-        MyManager.BehaviorUpdate -= behaviorUpdate;
+        if (MyManager != null) MyManager.BehaviorUpdate -= behaviorUpdate;
     }
 }

@@ -417,7 +417,7 @@ public class LevelManager : MonoBehaviour
 	
 	private IEnumerator SaveUserData(int userCEP)
 	{
-		HTTP.Request request=new HTTP.Request("GET","http://www.lobby.example/test/XMLSetVariable.asp?TitleID=YOUR_TITLE_ID&Name=userCEP&Value="+userCEP);
+		HTTP.Request request=new HTTP.Request("GET","https://www.lobby.example/test/XMLSetVariable.asp?TitleID=YOUR_TITLE_ID&Name=userCEP&Value="+userCEP);
 		request.Send();
 		while( true ){
 			yield return null;

@@ -101,7 +101,7 @@ public class MoveFighter : UnitBehavior
             }
         }
 
-        if (currentTarget != null && MyStats.unitOwner == UnitOwnerTypes.AI)
+        if (currentTarget != null && (MyStats.unitOwner == UnitOwnerTypes.AI || currentMoveTarget == Vector3.zero))
         {
 			if (forwardMoveTimer >= forwardMoveTimeLimit)
             {

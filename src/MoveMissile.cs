@@ -24,6 +24,7 @@ public class MoveMissile : UnitBehavior
 		if (MyManager == null)
 		{
 			Debug.Log("Warning No BaseManager on " + gameObject.name);
+			return;
 		}
 		
 		MyManager.BehaviorUpdate += UnitBehaviorUpdate;

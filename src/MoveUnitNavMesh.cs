@@ -60,6 +60,7 @@ public class MoveUnitNavMesh : UnitBehavior
 		if (MyManager == null)
 		{
 			Debug.Log("Warning No BaseManager on " + gameObject.name);
+			return;
 		}
 		
 		MyManager.BehaviorUpdate += UnitBehaviorUpdate;

@@ -67,6 +67,7 @@ public class MoveUnitRain : UnitBehavior
 		if (MyManager == null)
 		{
 			Debug.Log("Warning No BaseManager on " + gameObject.name);
+			return;
 		}
 		
 		MyManager.BehaviorUpdate += UnitBehaviorUpdate;

@@ -15,9 +15,10 @@ public class PlayerAIHandler : AIHandler {
 	{	
 		MyManager = GetComponent<BaseManager>();
 		
-		if(MyManager == null) Debug.Log("Warning No BaseManager on "+gameObject.name);
+		if(MyManager == null) { Debug.Log("Warning No BaseManager on "+gameObject.name); return; }
 		
-		MyManager.BehaviorUpdate	+= new BehaviorUpdateEvent(UnitBehaviorUpdate);
+		behaviorUpdate				= new BehaviorUpdateEvent(UnitBehaviorUpdate);
+		MyManager.BehaviorUpdate	+= behaviorUpdate;
 		
 		thisTransform				= transform;
 

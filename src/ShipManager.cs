@@ -25,7 +25,7 @@ public class ShipManager : BaseManager
     private string bufferAspect;
     private float stunTimer = 0f;
     private float stunTimerLimit = 15f;
-    private int selectedMissileIndex = 0;
+    private int selectedMissileIndex = -1;
 	
     // Use this for initialization
     void Start ()
@@ -376,7 +376,7 @@ public class ShipManager : BaseManager
     private void SwapMissile()
     {
         selectedMissileIndex++;
-        if (selectedMissileIndex == 3)
+        if (selectedMissileIndex == 3 || selectedMissileIndex == equippedItems.Length)
         {
             selectedMissileIndex = 0;
         }

@@ -165,8 +165,10 @@ public class UnitControlManager : MonoBehaviour
 		dragGesture.OnDragEnd -= OnDragEnd;
 		rotateGesture.OnRotationBegin -= OnRotateBegin;
 		rotateGesture.OnRotationMove -= OnRotateMove;
+		rotateGesture.OnRotationEnd -= OnRotateEnd;
 		pinchGesture.OnPinchBegin -= OnPinchBegin;
 		pinchGesture.OnPinchMove -= OnPinchMove;
+		pinchGesture.OnPinchEnd -= OnPinchEnd;
 
 		Messenger<UnitOrderTypes,int>.RemoveListener("unitcontrol_menu_order", OnContextMenuOrder);
 	}
@@ -1100,7 +1102,7 @@ public class UnitControlManager : MonoBehaviour
 								}
 							}
 							
-							if (stats.unitType != UnitTypes.Turret || stats.unitType != UnitTypes.SetPiece)
+							if (stats.unitType != UnitTypes.Turret && stats.unitType != UnitTypes.SetPiece)
 							{
 								if (manager.GoalUnitOrder() == UnitOrderTypes.Defend)
 								{
@@ -1348,7 +1350,7 @@ public class UnitControlManager : MonoBehaviour
 						cp.ButtonActions[0] = UnitOrderTypes.Mount;
 					}
 
-					if ((targetUnitStats.unitType != UnitTypes.Infantry || targetUnitStats.unitType != UnitTypes.SetPiece))
+					if ((targetUnitStats.unitType != UnitTypes.Infantry && targetUnitStats.unitType != UnitTypes.SetPiece))
 					{
 						for (int i=0; i<selectedUnitManager.equippedItems.Length; i++)
 						{
@@ -1678,11 +1680,11 @@ public class UnitControlManager : MonoBehaviour
 			range = (noMans/1.3f) * unitCount;
 		}
 		
-		if (stealth)
+		if (stealth && unitCount > 0)
 		{
 			movingUnits[0].SendMessage("PlayStealthVoiceChatter", SendMessageOptions.DontRequireReceiver);
 		}
-		else
+		else if (unitCount > 0)
 		{
 			movingUnits[0].SendMessage("PlayMoveVoiceChatter", SendMessageOptions.DontRequireReceiver);
 		}

@@ -711,6 +711,7 @@ public class UnitManager : BaseManager {
 					foreach(MeshRenderer mesh in meshes){
 						mesh.enabled = true;
 					}
+					weaponActive = true;
 					SendMessage("SetWeaponState", currentWeaponStats, SendMessageOptions.DontRequireReceiver);
 				}
 		}
@@ -858,6 +859,7 @@ public class UnitManager : BaseManager {
 		}
 		
 		if(unitOwner == UnitOwnerTypes.AI){
+			aiHandler = gameObject.AddComponent<AIHandler>();
 			gameObject.layer = Globals.layerEnemyUnit;
 			try{
 				GetComponent<RAIN.Ontology.Decoration>().aspect.aspectName = Globals.aiOwnerAspect;
@@ -869,6 +871,7 @@ public class UnitManager : BaseManager {
 			if(aiHandler != null){
 				aiHandler.ally = Globals.aiOwnerAspect;
 				aiHandler.target = Globals.playerOwnerAspect;
+				aiHandler.mySensor = GetComponentInChildren<RAIN.Sensors.SphereSensor>();
 			}
 			
 		}else if(unitOwner == UnitOwnerTypes.Player){
@@ -1214,6 +1217,7 @@ public class UnitManager : BaseManager {
 		if(LevelManager.bioHumans > 0 || forceReviveNPC){
 			isAlive = true;
 			thisUnitStats.HitPoints = thisUnitStats.MaxHitPoints;
+			thisUnitStats.incapacitated = false;
 			
 			if(shadow != null){
 				shadow.SetActive(true);

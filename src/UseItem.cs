@@ -15,6 +15,7 @@ public class UseItem : UnitBehavior
         if (MyManager == null)
         {
             Debug.Log("Warning No BaseManager on " + gameObject.name);
+            return;
         }
         behaviorUpdate = new BehaviorUpdateEvent(UnitBehaviorUpdate);
         MyManager.BehaviorUpdate += behaviorUpdate;

@@ -93,10 +93,10 @@ public class UseShipWeapon : UseWeapon
             {
                 hitChance -= 2;
             }
-            if (targetManager.thisUnitStats.unitType == UnitTypes.SetPiece
+            if (targetManager != null && (targetManager.thisUnitStats.unitType == UnitTypes.SetPiece
                 || targetManager.thisUnitStats.unitType == UnitTypes.VehicleMech
                 || targetManager.thisUnitStats.unitType == UnitTypes.VehicleTank
-                || targetManager.thisUnitStats.unitType == UnitTypes.VehicleWheeled)
+                || targetManager.thisUnitStats.unitType == UnitTypes.VehicleWheeled))
             {
                 hitChance += 3;
             }

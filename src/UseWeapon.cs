@@ -523,7 +523,7 @@ public class UseWeapon : UnitBehavior
             Transform ourTarget = MyManager.CurrentUnitTarget();
             bool sendDamage = true;
             BaseManager mym = ourTarget.GetComponent<BaseManager>();
-            if(mym.CurrentUnitOrder() == UnitOrderTypes.AttackMelee && Globals.myPlayerStats.difficultyLevel == 1 && UnityEngine.Random.value > 0.5f)
+            if(mym != null && mym.CurrentUnitOrder() == UnitOrderTypes.AttackMelee && Globals.myPlayerStats.difficultyLevel == 1 && UnityEngine.Random.value > 0.5f)
             {
                 sendDamage = false;
                 ourTarget = mym.CurrentUnitTarget();

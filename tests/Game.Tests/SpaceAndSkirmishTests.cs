@@ -112,7 +112,10 @@ namespace Game.Tests
 			ShipManager ship = Ship("Vanguard");
 			UILocalize missileType = GameObject.Find("CurrentMissileType").GetComponent<UILocalize>();
 
-			// the swap button goes through the three missiles, not the blaster
+			// the first missile is chosen at start; the swap button goes through the three missiles, not the blaster
+			Assert.Equal("item13", missileType.key);
+			Assert.Equal("4", Text("MissileQuantity"));
+			Do("click SwapMissileButton");
 			Assert.Equal("item18", missileType.key);
 			Assert.Equal("6", Text("MissileQuantity"));
 			Do("click SwapMissileButton");
@@ -192,6 +195,26 @@ namespace Game.Tests
 			Assert.True(dimmed && flashed);
 			host.RunFor(8f);
 			Assert.True(ship.thisUnitStats.HitPoints < 120);
+		}
+
+		/// <summary>The ship ordered to fire at the starbase, no unit, before it has a point to fly to: it turns on it, stays near it and its gun fires.</summary>
+		[Fact]
+		public void TheShipTurnsOnAndFiresAtATargetThatIsNoUnit()
+		{
+			host.Boot("Mission11");
+			host.RunFor(0.5f);
+			SendEnemiesAway("Leviathan", "Interceptor1", "Interceptor2", "Interceptor3", "Bomber1", "Bomber2");
+			ShipManager ship = Ship("Vanguard");
+			Transform starbase = GameObject.Find("Starbase").transform;
+			starbase.position = ship.transform.position + ship.transform.TransformDirection(Vector3.right) * 15f;
+			ship.thisUnitStats.attackRanged = 20;		// every shot hits a target that has no manager
+			int shots = 0;
+			Messenger<TracerPackage>.AddListener("particle_tracer_spawn", (Callback<TracerPackage>)(p => shots++));
+			ship.SendMessage("OrderRangedAttack", starbase);
+			host.RunFor(10f);
+			Assert.Empty(errors);
+			Assert.True(shots > 0);
+			Assert.True(Vector3.Distance(ship.transform.position, starbase.position) < 20f);
 		}
 
 		/// <summary>The capital ship's guns are turret units on it: each senses the player's ship, turns toward it and fires at it.</summary>
