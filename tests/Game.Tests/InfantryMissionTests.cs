@@ -841,5 +841,133 @@ namespace Game.Tests
 			Assert.Equal(mash.thisUnitStats.MaxHitPoints - 8, mash.thisUnitStats.HitPoints);
 			Assert.Empty(errors);
 		}
+
+		/// <summary>Disarming the charge holsters the weapon; going idle afterwards draws it and says so.</summary>
+		[Fact]
+		public void AfterDisarmingTheChargeTheWeaponIsDrawnAgain()
+		{
+			Boot();
+			UnitManager thumper = Unit("Squad3");
+			thumper.transform.position = InfantryMission.ExplosivePosition + new Vector3(0f, 0f, -4f);
+			DragTo(thumper, InfantryMission.ExplosivePosition);
+			RunUntil(() => thumper.CurrentUnitOrder() == UnitOrderTypes.IdleWorking, 3f);
+			RunUntil(() => thumper.CurrentUnitOrder() == UnitOrderTypes.Idle, 5f);
+			Assert.True(thumper.currentWeapon.GetComponentInChildren<MeshRenderer>().enabled);
+			Assert.True(thumper.IsWeaponActive());
+			Assert.Empty(errors);
+		}
+
+		/// <summary>The whole squad in a rover made a troop carrier; Move All from a carried member's portrait: nobody can walk, the order ends cleanly.</summary>
+		[Fact]
+		public void MoveAllWithTheWholeSquadCarriedEndsTheOrder()
+		{
+			Boot();
+			UnitManager vehicle = Unit("Vehicle");
+			vehicle.GetComponent<CarryingCapacity>().capacity = 4;
+			UnitManager[] squad = { Unit("Squad3"), Unit("Squad0"), Unit("Squad1"), Unit("Squad2") };
+			foreach (UnitManager member in squad)
+			{
+				DragTo(member, vehicle.transform.position + Vector3.up);
+				RunUntil(() => member.CurrentUnitOrder() == UnitOrderTypes.Carried, 8f);
+			}
+			Do("click Grid/0");
+			Do("tap " + Screen(new Vector3(-12f, 0f, -8f)));
+			Do("click ContextMenu/Button6");
+			Assert.Empty(errors);
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(UnitControlManager.portraitsSelected);
+		}
+
+		/// <summary>A mission turns the manned rover to the enemy side: it gets an enemy AI that senses a squad member on the move and attacks it.</summary>
+		[Fact]
+		public void AVehicleTurnedToTheEnemyGetsAnEnemyAI()
+		{
+			Boot();
+			UnitManager thumper = Unit("Squad3"), vehicle = Unit("Vehicle");
+			DragTo(thumper, vehicle.transform.position + Vector3.up);
+			RunUntil(() => thumper.CurrentUnitOrder() == UnitOrderTypes.Carried, 6f);
+			foreach (UnitManager enemy in UnityEngine.Object.FindObjectsOfType<UnitManager>())
+				if (enemy.thisUnitStats.unitOwner == UnitOwnerTypes.AI) enemy.transform.position += new Vector3(1000f, 0f, 0f);		// no ally to tell it of the squad
+			vehicle.SendMessage("ChangeOwner", UnitOwnerTypes.AI);
+			host.RunFor(0.2f);
+			AIHandler ai = vehicle.GetComponent<AIHandler>();
+			Assert.True(ai != null && !(ai is PlayerAIHandler));
+			Assert.Equal(Globals.aiOwnerAspect, ai.ally);
+			UnitManager crater = Unit("Squad0");
+			DragTo(crater, crater.transform.position + new Vector3(0f, 0f, 6f));
+			RunUntil(() => vehicle.CurrentUnitOrder() == UnitOrderTypes.AttackRanged, 4f);
+			Assert.Same(crater.transform, vehicle.CurrentUnitTarget());
+			Assert.Empty(errors);
+		}
+
+		/// <summary>Find 31: an incapacitating strike takes the unit down whatever its armor or shield.</summary>
+		[Fact]
+		public void IncapacitationBringsDownAnArmoredShieldedUnit()
+		{
+			UnityEngine.Random.seed = 7;
+			host.Boot("Mission01");
+			host.RunFor(2f);
+			UnitManager thumper = Unit("Squad3");
+			UnitManager other = Unit("EnemySoldier1");
+			other.thisUnitStats.armorDamageReduction = 0.2f;
+			other.thisUnitStats.currentShieldHP = 10;
+			thumper.transform.position = other.transform.position + new Vector3(0f, 0f, 3f);
+			Do("tap " + Screen(thumper.transform.position + Vector3.up));
+			Do("tap " + Screen(other.transform.position + Vector3.up));
+			Do("click ContextMenu/Button5");
+			RunUntil(() => other.thisUnitStats.incapacitated, 6f);
+			host.RunFor(0.2f);
+			Assert.False(other.NotDeadYet());
+			Assert.Empty(errors);
+		}
+
+		/// <summary>Find 37: a shotgun hit at the edge of its range (the longest band) does less than one in the middle band (8 - 4).</summary>
+		[Fact]
+		public void AShotgunHitsWeakestAtTheEdgeOfItsRange()
+		{
+			UnityEngine.Random.seed = 7;
+			host.Boot("MainMenu");
+			host.RunFor(0.5f);
+			Globals.myPlayerStats.playerCharacters[0].unitWeapons = new[] { WeaponModels.RT41_Shotgun };
+			Application.LoadLevel("Mission01");
+			host.RunFor(2f);
+			UnitManager crater = Unit("Squad0");
+			UnitManager enemy = Unit("EnemySoldier0");
+			Assert.Equal(10f, crater.currentWeaponStats.range);
+			enemy.thisUnitStats.attackRanged = -100;
+			enemy.thisUnitStats.canMove = false;
+			crater.thisUnitStats.attackRanged = Globals.attackToHit + 20;
+			crater.transform.position = new Vector3(0f, 0f, -4f);
+			enemy.transform.position = new Vector3(0f, 0f, 6f);
+			Do("drag " + Screen(crater.transform.position + Vector3.up) + " " + Screen(enemy.transform.position + Vector3.up, -40f));
+			RunUntil(() => enemy.thisUnitStats.HitPoints < enemy.thisUnitStats.MaxHitPoints, 6f);
+			Assert.Equal(2, enemy.thisUnitStats.MaxHitPoints - enemy.thisUnitStats.HitPoints);
+			Assert.Empty(errors);
+		}
+
+		/// <summary>A squad member who swaps weapons just after pulling the trigger and is sent at the enemy again fires on: the shot under way and the next each show a tracer.</summary>
+		[Fact]
+		public void SwappingWeaponsMidShotAndAttackingAgainKeepsFiring()
+		{
+			UnityEngine.Random.seed = 7;
+			host.Boot("Mission01");
+			host.RunFor(2f);
+			UnitManager roach = Unit("Squad2");
+			UnitManager enemy = Unit("EnemySoldier0");
+			enemy.thisUnitStats.attackRanged = -100;
+			System.Action attack = () => Do("drag " + Screen(roach.transform.position + Vector3.up) + " " + Screen(enemy.transform.position + Vector3.up, -40f));
+			attack();
+			for (int frame = 0; frame < 600 && roach.CurrentUnitActionState() != UnitActionStates.Firing; frame++) host.RunFor(Engine.FrameStep);
+			host.RunFor(Engine.FrameStep);		// the trigger is pulled: the shot leaves half a second later
+			Do("hold " + Screen(roach.transform.position));
+			Do("click ContextMenu/Button1");
+			Assert.Equal(WeaponModels.PL12_Sniper, roach.currentWeaponStats.weaponModel);
+			int shots = 0;
+			Messenger<TracerPackage>.AddListener("particle_tracer_spawn", (Callback<TracerPackage>)(p => { if (p.ownerTransform.root == roach.transform) shots++; }));
+			attack();
+			host.RunFor(3f);
+			Assert.True(shots >= 2, shots + " shots");
+			Assert.Empty(errors);
+		}
 	}
 }

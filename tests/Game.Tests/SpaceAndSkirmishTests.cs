@@ -330,5 +330,18 @@ namespace Game.Tests
 			Assert.Equal(cep + LevelManager.currentMissionCEP / 4, Globals.myPlayerStats.playerCEP);
 			Assert.Equal(LevelManager.currentMissionCEP, Globals.myPlayerStats.totalSkirmishCEPEarned);
 		}
+
+		/// <summary>Find 38: a fighter's model floats behind the hull's turns.</summary>
+		[Fact]
+		public void AFightersModelLagsBehindItsTurns()
+		{
+			host.Boot("Mission05");
+			host.RunFor(0.5f);
+			Transform fighter = GameObject.Find("Raider1").transform, model = fighter.Find("Model");
+			float lag = 0f;
+			host.RunFor(15f, () => lag = Mathf.Max(lag, Quaternion.Angle(model.rotation, fighter.rotation)));
+			Assert.True(lag > 1f, lag + " degrees");
+			Assert.Empty(errors);
+		}
 	}
 }
