@@ -904,17 +904,15 @@ namespace Game.Tests
 		[Fact]
 		public void IncapacitationBringsDownAnArmoredShieldedUnit()
 		{
-			UnityEngine.Random.seed = 7;
-			host.Boot("Mission01");
-			host.RunFor(2f);
+			Boot();
 			UnitManager thumper = Unit("Squad3");
 			UnitManager other = Unit("EnemySoldier1");
 			other.thisUnitStats.armorDamageReduction = 0.2f;
 			other.thisUnitStats.currentShieldHP = 10;
 			thumper.transform.position = other.transform.position + new Vector3(0f, 0f, 3f);
-			Do("tap " + Screen(thumper.transform.position + Vector3.up));
-			Do("tap " + Screen(other.transform.position + Vector3.up));
-			Do("click ContextMenu/Button5");
+			TapUnit(thumper);
+			TapUnit(other);
+			Click("ContextMenu/Button5");
 			RunUntil(() => other.thisUnitStats.incapacitated, 6f);
 			host.RunFor(0.2f);
 			Assert.False(other.NotDeadYet());
@@ -939,7 +937,7 @@ namespace Game.Tests
 			crater.thisUnitStats.attackRanged = Globals.attackToHit + 20;
 			crater.transform.position = new Vector3(0f, 0f, -4f);
 			enemy.transform.position = new Vector3(0f, 0f, 6f);
-			Do("drag " + Screen(crater.transform.position + Vector3.up) + " " + Screen(enemy.transform.position + Vector3.up, -40f));
+			DragTo(crater, enemy.transform.position + Vector3.up);
 			RunUntil(() => enemy.thisUnitStats.HitPoints < enemy.thisUnitStats.MaxHitPoints, 6f);
 			Assert.Equal(2, enemy.thisUnitStats.MaxHitPoints - enemy.thisUnitStats.HitPoints);
 			Assert.Empty(errors);
@@ -949,13 +947,11 @@ namespace Game.Tests
 		[Fact]
 		public void SwappingWeaponsMidShotAndAttackingAgainKeepsFiring()
 		{
-			UnityEngine.Random.seed = 7;
-			host.Boot("Mission01");
-			host.RunFor(2f);
+			Boot();
 			UnitManager roach = Unit("Squad2");
 			UnitManager enemy = Unit("EnemySoldier0");
 			enemy.thisUnitStats.attackRanged = -100;
-			System.Action attack = () => Do("drag " + Screen(roach.transform.position + Vector3.up) + " " + Screen(enemy.transform.position + Vector3.up, -40f));
+			System.Action attack = () => DragTo(roach, enemy.transform.position + Vector3.up);
 			attack();
 			for (int frame = 0; frame < 600 && roach.CurrentUnitActionState() != UnitActionStates.Firing; frame++) host.RunFor(Engine.FrameStep);
 			host.RunFor(Engine.FrameStep);		// the trigger is pulled: the shot leaves half a second later

@@ -297,6 +297,16 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
+		/// <summary>Runs frames while the lobby stand-in answers, until done or two seconds on.</summary>
+		void AwaitLobby(Func<bool> done)
+		{
+			for (int i = 0; i < 200 && !done(); i++)
+			{
+				host.RunFor(Engine.FrameStep);
+				System.Threading.Thread.Sleep(10);
+			}
+		}
+
 		[Fact]
 		public void LoggingInToTheLobbyTakesTheAccountsCEP()
 		{
@@ -313,22 +323,14 @@ namespace Game.Tests
 					Assert.Equal("", host.Execute("type UsernameInput demo"));
 					Assert.Equal("", host.Execute("type PasswordInput wrong"));
 					Click("LoginButton");
-					for (int i = 0; i < 200 && !Shown("GeneralDialog"); i++)
-					{
-						host.RunFor(Engine.FrameStep);
-						System.Threading.Thread.Sleep(10);
-					}
+					AwaitLobby(() => Shown("GeneralDialog"));
 					Assert.Equal(300, Globals.myPlayerStats.playerCEP);
 					Click("GeneralOkButton");
 
 					Click("5-Login");
 					Assert.Equal("", host.Execute("type PasswordInput secret"));
 					Click("LoginButton");
-					for (int i = 0; i < 200 && Globals.myPlayerStats.playerCEP != 500; i++)
-					{
-						host.RunFor(Engine.FrameStep);
-						System.Threading.Thread.Sleep(10);
-					}
+					AwaitLobby(() => Globals.myPlayerStats.playerCEP == 500);
 					Assert.Equal(500, Globals.myPlayerStats.playerCEP);
 					Assert.Contains("\"playerCEP\":500", PlayerPrefs.GetString("player", string.Empty));
 					host.RunFor(0.1f);
@@ -340,11 +342,7 @@ namespace Game.Tests
 					Assert.Equal("", host.Execute("type UsernameInput tom&jerry"));
 					Assert.Equal("", host.Execute("type PasswordInput cat&mouse"));
 					Click("LoginButton");
-					for (int i = 0; i < 200 && Globals.myPlayerStats.playerCEP != 700; i++)
-					{
-						host.RunFor(Engine.FrameStep);
-						System.Threading.Thread.Sleep(10);
-					}
+					AwaitLobby(() => Globals.myPlayerStats.playerCEP == 700);
 					Assert.Equal(700, Globals.myPlayerStats.playerCEP);
 				}
 				finally { Environment.SetEnvironmentVariable("GAME_HTTP_HOSTS", null); }
