@@ -658,12 +658,12 @@ namespace SceneExplorer
                                                 Array val = (Array)fi.GetValue(obj);
                                                 if (null != val)
                                                 {
-                                                    for (int index = 0; index < val.Length; ++index)
+                                                    for (int index = 0, safeIndex = 0; index < val.Length; ++index)
                                                     {
                                                         System.Object arrayObj = val.GetValue(index);
                                                         if ((null != arrayObj))
                                                         {
-                                                            string safeItemJsonData = GetSafeItem(container, index);
+                                                            string safeItemJsonData = GetSafeItem(container, safeIndex++);
                                                             if (!string.IsNullOrEmpty(safeItemJsonData))
                                                             {
                                                                 CommandSendComponentDetails.FieldItem item2 = JsonToObject<CommandSendComponentDetails.FieldItem>(safeItemJsonData);
@@ -777,12 +777,12 @@ namespace SceneExplorer
                                             Array val = (Array)pi.GetValue(obj, null);
                                             if (null != val)
                                             {
-                                                for (int index = 0; index < val.Length; ++index)
+                                                for (int index = 0, safeIndex = 0; index < val.Length; ++index)
                                                 {
                                                     System.Object arrayObj = val.GetValue(index);
                                                     if ((null != arrayObj))
                                                     {
-                                                        string safeItemJsonData = GetSafeItem(container, index);
+                                                        string safeItemJsonData = GetSafeItem(container, safeIndex++);
                                                         if (!string.IsNullOrEmpty(safeItemJsonData))
                                                         {
                                                             CommandSendComponentDetails.PropertyItem item2 = JsonToObject<CommandSendComponentDetails.PropertyItem>(safeItemJsonData);

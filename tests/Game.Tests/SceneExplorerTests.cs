@@ -200,8 +200,9 @@ namespace Game.Tests
 			own.HasChanged = true;
 			SendBack(details, () => ground.transform.localPosition == new Vector3(1f, -2f, 3f));
 
-			// an element of the skirmish's spawn nodes
+			// an element of the skirmish's spawn nodes, after an empty one (which is not sent)
 			SkirmishManager skirmish = GameObject.Find("SkirmishManager").GetComponent<SkirmishManager>();
+			skirmish.spawnNodes[0] = null;
 			details = Details(skirmish);
 			CommandSendComponentDetails.FieldItem nodes = details.Fields.Single(f => f.FieldName == "spawnNodes");
 			SafeArray array = JsonMapper.ToObject<SafeArray>(nodes.FieldValue);
@@ -210,7 +211,7 @@ namespace Game.Tests
 			first.HasChanged = true;
 			array.safeItems[0] = JsonMapper.ToJson(first);
 			nodes.FieldValue = JsonMapper.ToJson(array);
-			SendBack(details, () => skirmish.spawnNodes[0].localPosition == new Vector3(5f, 0f, 6f));
+			SendBack(details, () => skirmish.spawnNodes[1].localPosition == new Vector3(5f, 0f, 6f));
 		}
 
 		[Fact]
