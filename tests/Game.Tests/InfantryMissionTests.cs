@@ -427,6 +427,10 @@ namespace Game.Tests
 			Assert.Equal(UnitOwnerTypes.Player, turret.thisUnitStats.unitOwner);
 			host.RunFor(0.1f);
 			Assert.NotNull(turret.GetComponent<TurretAIHandler>());
+			// the turret, tapped when selected, has no defend or engage order
+			TapUnit(turret);
+			TapUnit(turret);
+			Assert.DoesNotContain("Defend", Menu().Values);
 			Assert.Empty(errors);
 		}
 
@@ -897,6 +901,23 @@ namespace Game.Tests
 			DragTo(crater, crater.transform.position + new Vector3(0f, 0f, 6f));
 			RunUntil(() => vehicle.CurrentUnitOrder() == UnitOrderTypes.AttackRanged, 4f);
 			Assert.Same(crater.transform, vehicle.CurrentUnitTarget());
+			Assert.Empty(errors);
+		}
+
+		/// <summary>An enemy whose first sensed foe is in melee with another unit still reports the next foe, on the move.</summary>
+		[Fact]
+		public void AnEnemySkipsOnlyTheFoeBusyInMeleeWithAnother()
+		{
+			Boot();
+			UnitManager crater = Unit("Squad0"), mash = Unit("Squad1"), guard = Unit("EnemySoldier1"), other = Unit("EnemySoldier0");
+			foreach (UnitManager enemy in UnityEngine.Object.FindObjectsOfType<UnitManager>())
+				if (enemy.thisUnitStats.unitOwner == UnitOwnerTypes.AI && enemy != guard && enemy != other) enemy.transform.position += new Vector3(1000f, 0f, 0f);
+			other.transform.position = guard.transform.position + new Vector3(30f, 0f, 0f);
+			crater.transform.position = guard.transform.position + new Vector3(8f, 0f, 0f);
+			mash.transform.position = guard.transform.position + new Vector3(0f, 0f, -10f);
+			crater.OrderMeleeAttack(other.transform);
+			DragTo(mash, mash.transform.position + new Vector3(6f, 0f, 0f));
+			RunUntil(() => guard.CurrentUnitTarget() == mash.transform, 3f);
 			Assert.Empty(errors);
 		}
 
