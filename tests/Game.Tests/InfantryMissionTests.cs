@@ -921,7 +921,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		/// <summary>Find 31: an incapacitating strike takes the unit down whatever its armor or shield.</summary>
+		/// <summary>An incapacitating strike takes the unit down whatever its armor or shield.</summary>
 		[Fact]
 		public void IncapacitationBringsDownAnArmoredShieldedUnit()
 		{
@@ -940,7 +940,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		/// <summary>Find 37: a shotgun hit at the edge of its range (the longest band) does less than one in the middle band (8 - 4).</summary>
+		/// <summary>A shotgun hit at the edge of its range (the longest band) does less than one in the middle band (8 - 4).</summary>
 		[Fact]
 		public void AShotgunHitsWeakestAtTheEdgeOfItsRange()
 		{

@@ -331,7 +331,7 @@ namespace Game.Tests
 			Assert.Equal(LevelManager.currentMissionCEP, Globals.myPlayerStats.totalSkirmishCEPEarned);
 		}
 
-		/// <summary>Find 38: a fighter's model floats behind the hull's turns.</summary>
+		/// <summary>A fighter's model floats behind the hull's turns.</summary>
 		[Fact]
 		public void AFightersModelLagsBehindItsTurns()
 		{
