@@ -20,7 +20,7 @@ namespace SceneExplorer
         private Action m_connect_OnFailure = null;
         private bool m_stayConnected = true;
 
-        public void Connect(List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint, Action onSuccess, Action onFailure, Func<string> unhandedBehaviorResponse)
+        public void Connect(List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint, Action onSuccess, Action onFailure, Func<string> unhandledBehaviorResponse)
         {
             m_stayConnected = true;
 

@@ -6,7 +6,7 @@ namespace SceneExplorer
     public class FENVODORNetworkLogicHost : ITLGNetworkLogic
     {
         private static Dictionary<int,ListenerDetails> m_listeners = new Dictionary<int,ListenerDetails>();
-        private Func<string> m_unhandedBehaviorResponse = null;
+        private Func<string> m_unhandledBehaviorResponse = null;
         private const int MAX_LISTENING_THREADS = 5;
         private class ListenerDetails
         {
@@ -20,9 +20,9 @@ namespace SceneExplorer
         }
         private bool m_stayConnected = true;
         public void Connect( List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint,
-                            System.Action onSuccess, System.Action onFailure, Func<string> unhandedBehaviorResponse )
+                            System.Action onSuccess, System.Action onFailure, Func<string> unhandledBehaviorResponse )
         {
-            m_unhandedBehaviorResponse = unhandedBehaviorResponse;
+            m_unhandledBehaviorResponse = unhandledBehaviorResponse;
             try
             {
                 if( !m_listeners.ContainsKey( endPoint.Port ) || m_listeners[ endPoint.Port ] == null || m_listeners[ endPoint.Port ].m_listener == null )
@@ -182,9 +182,9 @@ namespace SceneExplorer
                                     {
                                         response.ContentType = "application/json";
                                         sb.Append( "Example Games Network\n" );
-                                        if( m_unhandedBehaviorResponse != null )
+                                        if( m_unhandledBehaviorResponse != null )
                                         {
-                                            string msg = m_unhandedBehaviorResponse();
+                                            string msg = m_unhandledBehaviorResponse();
                                             if( !string.IsNullOrEmpty( msg ) )
                                             {
                                                 sb.Append( msg );

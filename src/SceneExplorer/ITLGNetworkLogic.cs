@@ -10,7 +10,7 @@ namespace SceneExplorer
 	public interface ITLGNetworkLogic
 	{
 		void Connect( List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint,
-					Action onSuccess, Action onFailure, Func<string> unhandedBehaviorResponse );
+					Action onSuccess, Action onFailure, Func<string> unhandledBehaviorResponse );
 
 		void Disconnect( List<ITLGNetworkManager> managers, ITLGNetworkManager manager, FENVODORNetworkEndPoint endPoint,
 					Action onSuccess, Action onFailure );
