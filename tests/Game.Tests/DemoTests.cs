@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 50-54: the dialogue-and-shop demo, played through the start program's commands.</summary>
+	/// <summary>The dialogue-and-shop demo, played through the start program's commands.</summary>
 	public class DemoTests : EngineTest
 	{
 		GameHost host;

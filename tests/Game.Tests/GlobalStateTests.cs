@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 2-5: the Globals prefab as MainMenuManager and LevelManager instantiate it.</summary>
+	/// <summary>The Globals prefab as MainMenuManager and LevelManager instantiate it.</summary>
 	public class GlobalStateTests : EngineTest
 	{
 		static GameObject StartGlobals()

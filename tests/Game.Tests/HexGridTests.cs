@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Job 48: the hex grid a space mission builds and its path finding.</summary>
+	/// <summary>The hex grid a space mission builds and its path finding.</summary>
 	public class HexGridTests : EngineTest
 	{
 		static HexagonManager Grid(int width, int height)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 27-44: the infantry mission Mission01 played with the start program's commands, and the rules they rest on.</summary>
+	/// <summary>The infantry mission Mission01 played with the start program's commands, and the rules they rest on.</summary>
 	public class InfantryMissionTests : EngineTest
 	{
 		readonly GameHost host = new GameHost();
@@ -78,7 +78,7 @@ namespace Game.Tests
 			Assert.True(done(), "not reached in " + seconds + " s");
 		}
 
-		// ---- job 27: level bootstrap ----
+		// ---- level bootstrap ----
 		[Fact]
 		public void LevelBootstrapReadsTheLevelStatsAndFindsTheMissionAndSquad()
 		{
@@ -95,7 +95,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 28: unit setup ----
+		// ---- unit setup ----
 		[Fact]
 		public void UnitsTakeTheirStatsWeaponsSensorsOwnersAndPortraits()
 		{
@@ -127,7 +127,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 29: orders by touch ----
+		// ---- orders by touch ----
 		[Fact]
 		public void TapSelectsAndPausesAndTheGroundMenuMovesTheUnit()
 		{
@@ -213,7 +213,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 30: movement and cover ----
+		// ---- movement and cover ----
 		[Fact]
 		public void RetreatTakesTheNearestCoverAndStealthWalksAtHalfSpeed()
 		{
@@ -242,7 +242,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 31: AI sensing and targeting ----
+		// ---- AI sensing and targeting ----
 		[Fact]
 		public void EnemiesSenseAMovingSquadMemberAndTurnOnIt()
 		{
@@ -259,7 +259,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 32: ranged combat ----
+		// ---- ranged combat ----
 		[Fact]
 		public void SwapToTheSniperRifleFireHitAndReload()
 		{
@@ -286,7 +286,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 33: melee and incapacitate ----
+		// ---- melee and incapacitate ----
 		[Fact]
 		public void IncapacitateTakesOneOutAndMeleeStrikesDrawTheEnemyIntoMelee()
 		{
@@ -316,7 +316,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 34: damage, death, revive ----
+		// ---- damage, death, revive ----
 		[Fact]
 		public void ASquadMemberKilledInCoverIsRevivedWithABioHumanAndCoverShieldsItAgain()
 		{
@@ -352,7 +352,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 35: items ----
+		// ---- items ----
 		[Fact]
 		public void TheMedicHealsAWoundedSquadMateAndAGrenadeIsThrownAtAnEnemy()
 		{
@@ -434,7 +434,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 36: vehicles ----
+		// ---- vehicles ----
 		[Fact]
 		public void ADriverBoardsTheVehicleDrivesItAndDismounts()
 		{
@@ -468,7 +468,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 37: explosions, stun ----
+		// ---- explosions, stun ----
 		[Fact]
 		public void AFlashGrenadeStunsAndAFragGrenadeBurstsWithItsOwnEffect()
 		{
@@ -494,7 +494,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 38: animation, voice, footsteps ----
+		// ---- animation, voice, footsteps ----
 		[Fact]
 		public void AMovingSquadMemberRunsSpeaksAndStepsAndFallsWhenKilled()
 		{
@@ -523,7 +523,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 39: mission events ----
+		// ---- mission events ----
 		[Fact]
 		public void TheSwitchOpensTheDoorAndDisarmingTheChargeCompletesTheSecondaryObjective()
 		{
@@ -587,7 +587,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 40: objectives and game over ----
+		// ---- objectives and game over ----
 		/// <summary>Takes out the commander (the first objective) and brings a squad member to the extraction point (the second).</summary>
 		void CompletePrimaryObjectives(UnitManager runner)
 		{
@@ -650,7 +650,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 41: HUD ----
+		// ---- HUD ----
 		[Fact]
 		public void ThePauseMenuObjectivesPointsPortraitsAndUnitInfoShowWhatHappens()
 		{
@@ -709,7 +709,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 42: camera ----
+		// ---- camera ----
 		[Fact]
 		public void TheIntroPathPlaysThenTheCameraPansZoomsAndTurnsWithinItsLimits()
 		{
@@ -742,7 +742,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 43: support ----
+		// ---- support ----
 		[Fact]
 		public void RoachCallsInALightAirstrikeFromTheSupportMenu()
 		{
@@ -774,7 +774,7 @@ namespace Game.Tests
 			Assert.Empty(errors);
 		}
 
-		// ---- job 44: loot and pools ----
+		// ---- loot and pools ----
 		[Fact]
 		public void AFallenEnemyDropsPooledLootThatASquadMemberPicksUpAndEachDropRollsItsLoot()
 		{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 12-17 and 22-26: the MainMenu scene played with the start program's commands.</summary>
+	/// <summary>The MainMenu scene played with the start program's commands.</summary>
 	public class MainMenuTests : EngineTest
 	{
 		readonly GameHost host = new GameHost();

@@ -15,7 +15,7 @@ using Xunit;
 namespace Game.Tests
 {
 	/// <summary>
-	/// Job 55: the running game (the start program's Logos scene) hosts the scene explorer; the explorer
+	/// The running game (the start program's Logos scene) hosts the scene explorer; the explorer
 	/// window's side talks to it through the game's own client logic over HTTP.
 	/// </summary>
 	public class SceneExplorerTests : EngineTest

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 45-47 (the space missions) and 49 (the skirmish), played with the start program's commands.</summary>
+	/// <summary>The space missions and the skirmish, played with the start program's commands.</summary>
 	public class SpaceAndSkirmishTests : EngineTest
 	{
 		readonly GameHost host = new GameHost();
@@ -238,7 +238,7 @@ namespace Game.Tests
 			Assert.True(ship.thisUnitStats.HitPoints < 120);
 		}
 
-		/// <summary>Job 47 on the ground: a hover tank's hull banks while the tank moves and keeps the tank's heading.</summary>
+		/// <summary>On the ground, a hover tank's hull banks while the tank moves and keeps the tank's heading.</summary>
 		[Fact]
 		public void Job47_AHoverTankBanksWhileItMoves()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 18-21: the squad editor of the MainMenu scene, played through its widgets.</summary>
+	/// <summary>The squad editor of the MainMenu scene, played through its widgets.</summary>
 	public class SquadEditorTests : EngineTest
 	{
 		GameHost host;

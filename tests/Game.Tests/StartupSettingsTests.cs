@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-	/// <summary>Jobs 6-8: quality and platform gating, music, leaderboards and achievements.</summary>
+	/// <summary>Quality and platform gating, music, leaderboards and achievements.</summary>
 	public class StartupSettingsTests : EngineTest
 	{
 		[Fact]
