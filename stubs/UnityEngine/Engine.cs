@@ -160,7 +160,7 @@ namespace UnityEngine
 					else
 					{
 						if (c.awoken && c is Behaviour b && b.enabledRaw) Messages.CallLifeCycle(c, "OnDisable");
-						if (c is MonoBehaviour mb) StopCoroutines(mb, null, null);
+						if (c is MonoBehaviour mb) StopCoroutines(mb);
 					}
 				}
 			}
@@ -219,7 +219,7 @@ namespace UnityEngine
 
 		static void Forget(Component c)
 		{
-			if (c is MonoBehaviour mb) { StopCoroutines(mb, null, null); invokes.RemoveAll(i => i.owner == mb); }
+			if (c is MonoBehaviour mb) { StopCoroutines(mb); invokes.RemoveAll(i => i.owner == mb); }
 		}
 
 		// ---- Instantiate ----
@@ -271,9 +271,9 @@ namespace UnityEngine
 			public int resumeFrame;
 		}
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string name)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var handle = new Coroutine { routine = routine, owner = owner, methodName = name };
+			var handle = new Coroutine { owner = owner };
 			if (routine == null) { handle.done = true; return handle; }
 			var state = new CoroutineState { handle = handle };
 			state.stack.Push(routine);
@@ -282,13 +282,11 @@ namespace UnityEngine
 			return handle;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, string name, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
 			foreach (CoroutineState s in coroutines.ToList())
 			{
 				if (s.handle.owner != owner) continue;
-				if (name != null && s.handle.methodName != name) continue;
-				if (routine != null && s.handle.routine != routine) continue;
 				s.handle.done = true;
 				coroutines.Remove(s);
 			}

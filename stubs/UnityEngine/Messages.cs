@@ -65,7 +65,7 @@ namespace UnityEngine
 			MethodInfo m = Methods(c.GetType(), method).FirstOrDefault(x => x.GetParameters().Length == 0);
 			if (m == null) return;
 			object result = Call(c, m, null);
-			if (result is IEnumerator routine && c is MonoBehaviour mb && !c.destroyed) Engine.StartCoroutine(mb, routine, method);
+			if (result is IEnumerator routine && c is MonoBehaviour mb && !c.destroyed) Engine.StartCoroutine(mb, routine);
 		}
 
 		internal static void Send(GameObject[] targets, string methodName, object value, SendMessageOptions options)
@@ -87,7 +87,7 @@ namespace UnityEngine
 						continue;
 					}
 					object result = Call(c, m, value);
-					if (result is IEnumerator routine) Engine.StartCoroutine((MonoBehaviour)c, routine, methodName);
+					if (result is IEnumerator routine) Engine.StartCoroutine((MonoBehaviour)c, routine);
 				}
 			}
 			if (!received && options == SendMessageOptions.RequireReceiver && targets.Length > 0 && targets[0] != null && targets[0].activeInHierarchy)
