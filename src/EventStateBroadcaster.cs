@@ -76,9 +76,9 @@ public class EventStateBroadcaster : MonoBehaviour
 			UnitManager otherUnitManager = other.GetComponent<UnitManager>();
 			
 			if (otherUnitManager != null) {
-				UnitStats myUnitStats = otherUnitManager.thisUnitStats;
+				UnitStats otherUnitStats = otherUnitManager.thisUnitStats;
 				
-				if (myUnitStats != null && myUnitStats.unitOwner == UnitOwnerTypes.Player) {
+				if (otherUnitStats != null && otherUnitStats.unitOwner == UnitOwnerTypes.Player) {
 					if (messageDelay != 0) {
 						Invoke ("DelayMessageBroadcast", messageDelay);
 					} else {

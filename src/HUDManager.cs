@@ -377,9 +377,9 @@ public class HUDManager : MonoBehaviour
 		// set the mission title label
 		if (Globals.currentMission != null)
 		{
-			UILocalize ll = optionsPanel.transform.Find ("MissionNameLabel").GetComponent <UILocalize> ();
-			ll.key = "missionTitle" + Globals.currentMission.missionNumber.ToString ();
-			ll.Localize ();
+			UILocalize missionNameLabel = optionsPanel.transform.Find ("MissionNameLabel").GetComponent <UILocalize> ();
+			missionNameLabel.key = "missionTitle" + Globals.currentMission.missionNumber.ToString ();
+			missionNameLabel.Localize ();
 		}
 		
 		// create the store
@@ -1403,8 +1403,8 @@ public class HUDManager : MonoBehaviour
 		defaultActionSprite.spriteName = order.ToString ();
 		
 		// Get the position of a point in the viewport onto the ui camera
-		Vector3 screen = gameCamera.WorldToViewportPoint (position);
-		Vector3 wp = uiCamera.camera.ViewportToWorldPoint (screen);
+		Vector3 viewport = gameCamera.WorldToViewportPoint (position);
+		Vector3 wp = uiCamera.camera.ViewportToWorldPoint (viewport);
 		wp.z = 0f;
 		wp.y += 0.1f;
 		defaultActionSprite.transform.position = wp;

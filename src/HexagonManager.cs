@@ -58,13 +58,13 @@ public class HexagonManager : MonoBehaviour
 			children.Add( child.gameObject );
 		}
 		
-		System.Action<GameObject> hb = delegate(GameObject child)
+		System.Action<GameObject> destroyChild = delegate(GameObject child)
 		{
 			DestroyImmediate( child );
 		};
 		
 		
-		children.ForEach( hb );
+		children.ForEach( destroyChild );
 	
 		HexGenerator.GenerateHexagons( sideLength, fieldWidth, fieldHeight, transform, this );
 	}

@@ -114,13 +114,13 @@ public class LevelManager : MonoBehaviour
 		playerCharactersList=new BetterList<UnitStats>();
 		currentPlayerUnits=new BetterList<GameObject>();
 		GameObject[] gameObjects=GameObject.FindGameObjectsWithTag("unit");
-		foreach(GameObject g in gameObjects){
-			BaseManager manager=g.GetComponent<BaseManager>();
+		foreach(GameObject unitObject in gameObjects){
+			BaseManager manager=unitObject.GetComponent<BaseManager>();
 			UnitStats stats=manager.thisUnitStats;
 			if(stats!=null){
 				if(stats.unitOwner==UnitOwnerTypes.Player){
 					if( (stats.unitType==UnitTypes.Infantry && manager.useSavedStats) || stats.unitType==UnitTypes.VehicleShip){
-						currentPlayerUnits.Add(g);
+						currentPlayerUnits.Add(unitObject);
 						playerCharactersList.Add(stats);
 					}
 				}

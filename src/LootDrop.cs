@@ -29,12 +29,12 @@ public class LootDrop : MonoBehaviour
 			}else if(enteredUnit==collidedObject){
 				return;
 			}
-			int tempIndex = 0;
+			int lootIndex = 0;
 			LootStats stats=null;
 			if(lootPrefab==null){  //if there is no loot prefab, generate random loot from the level manager's availableLoot array
 				//level manager will always have one loottype per level
-				tempIndex= Random.Range( 0 , LevelManager.availableLoot.Length);
-				stats = LevelManager.availableLoot[tempIndex].GetComponent<LootStats>();
+				lootIndex= Random.Range( 0 , LevelManager.availableLoot.Length);
+				stats = LevelManager.availableLoot[lootIndex].GetComponent<LootStats>();
 			}else{
 				stats=lootPrefab.GetComponent<LootStats>();
 			}

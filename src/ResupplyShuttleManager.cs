@@ -62,16 +62,16 @@ public class ResupplyShuttleManager : MonoBehaviour
 		status = ResupplyStatus.MovingOut;
 		thisTransform.parent = null;
 		endingPosition = playerShipTransform.position + startPositionOffset;
-		float moveOutSpeed = 9f;
+		float moveOutTime = 9f;
 		iTween.MoveTo (gameObject, iTween.Hash (
 			"position", endingPosition,
-			"time", moveOutSpeed, 
+			"time", moveOutTime, 
 			"orienttopath", true,
 			"looktime", 3f, 
 			"easetype", iTween.EaseType.easeInQuad));
-		Invoke ("EmitHyperspaceParticles", moveOutSpeed - 2f);
-		Invoke ("ToggleVisibility", moveOutSpeed - 1f);
-		Invoke ("Disable", moveOutSpeed + 1f);
+		Invoke ("EmitHyperspaceParticles", moveOutTime - 2f);
+		Invoke ("ToggleVisibility", moveOutTime - 1f);
+		Invoke ("Disable", moveOutTime + 1f);
 		Messenger<string,string>.Broadcast ("hud_message", "titleResupplying", "resupplyEnd");
 		LevelManager.resupplyInProgress = false;
 	}
