@@ -550,8 +550,7 @@ public class HUDManager : MonoBehaviour
 		}
 		
 		string updatesLink = "http://www.studio.example/tactics";
-		string[] r = new string[] {message, updatesLink};
-		return r;
+		return new string[] {message, updatesLink};
 	}
 	
 	private void ShareScoreFB ()

@@ -225,9 +225,7 @@ public class HexagonManager : MonoBehaviour
 		if( came_from[ destination ]>0 )
 		{
 			//Recursive pahfinding setup (inverse)
-			string path = ConstructPath( came_from[destination]-1 ) + ":" + CoordinatesFromIndex( destination );
-			
-			return path;
+			return ConstructPath( came_from[destination]-1 ) + ":" + CoordinatesFromIndex( destination );
 		}
 
 		return CoordinatesFromIndex( destination );

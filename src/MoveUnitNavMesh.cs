@@ -176,8 +176,7 @@ public class MoveUnitNavMesh : UnitBehavior
 
 				try
 				{
-					Quaternion quat = Quaternion.LookRotation(Vector3.RotateTowards(thisTransform.forward, relativePos, Time.deltaTime * 5, 0));
-					thisTransform.rotation = quat;
+					thisTransform.rotation = Quaternion.LookRotation(Vector3.RotateTowards(thisTransform.forward, relativePos, Time.deltaTime * 5, 0));
 				}
 				catch (Exception e)
 				{

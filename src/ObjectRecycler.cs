@@ -35,8 +35,7 @@ public class ObjectRecycler {
 				item = Object.Instantiate(objectToRecycle) as GameObject;
 				objectList.Add(item);
 			} else if (item == null && limitObjects == true) {
-				GameObject item2 = objectList.Where(obj => obj.active == true).FirstOrDefault();
-				item = item2;
+				item = objectList.Where(obj => obj.active == true).FirstOrDefault();
 			}
 
 			item.SetActiveRecursively(true);
