@@ -98,7 +98,7 @@ public class CarryingCapacity : UnitBehavior
 				AIHandler AI = null;
 				if(MyManager.thisUnitStats.unitOwner == UnitOwnerTypes.AI)
 				{
-					AI = (AIHandler)gameObject.AddComponent<AIHandler>();
+					AI = gameObject.AddComponent<AIHandler>();
 					gameObject.layer = Globals.layerEnemyUnit;
 					GetComponent<Decoration>().aspect.aspectName = Globals.aiOwnerAspect;
 					AI.ally = Globals.aiOwnerAspect;
@@ -107,7 +107,7 @@ public class CarryingCapacity : UnitBehavior
 				}
 				else if(MyManager.thisUnitStats.unitOwner == UnitOwnerTypes.Player)
 				{
-					AI = (AIHandler)gameObject.AddComponent<PlayerAIHandler>();
+					AI = gameObject.AddComponent<PlayerAIHandler>();
 					gameObject.layer = Globals.layerPlayerUnit;
 					GetComponent<Decoration>().aspect.aspectName = Globals.playerOwnerAspect;
 					AI.ally = Globals.playerOwnerAspect;
