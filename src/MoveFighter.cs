@@ -94,8 +94,8 @@ public class MoveFighter : UnitBehavior
                 thisTransform.forward = new Vector3(thisTransform.forward.x, 0, thisTransform.forward.z).normalized;
             }
 			
-            float xzDistance = Vector3.SqrMagnitude(currentMoveTarget - thisTransform.position);
-            if (MyManager.CurrentUnitOrder() == UnitOrderTypes.Move && xzDistance < 200)
+            float sqrDistance = Vector3.SqrMagnitude(currentMoveTarget - thisTransform.position);
+            if (MyManager.CurrentUnitOrder() == UnitOrderTypes.Move && sqrDistance < 200)
             {
                 MyManager.SendMessage("OnMoveComplete", SendMessageOptions.DontRequireReceiver);
             }
@@ -120,8 +120,8 @@ public class MoveFighter : UnitBehavior
 
             if (forwardMoveTimeLimit > 0 && forwardMoveTimer > forwardMoveTimeLimit)
             {
-                float xzDistance = Vector3.SqrMagnitude(currentTarget.position - thisTransform.position);
-                if (xzDistance < 10 * 10)
+                float sqrDistance = Vector3.SqrMagnitude(currentTarget.position - thisTransform.position);
+                if (sqrDistance < 10 * 10)
                 {
                     forwardMoveTimer = 0;
                 }

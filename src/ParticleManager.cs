@@ -91,13 +91,13 @@ public class ParticleManager : MonoBehaviour
 				break;
 			
 			case ExplosionTypes.FragGrenadeExplosion:
-				GameObject turretExplodeObject = Instantiate(fragGrenadeExplosionPrefab, location.position, location.rotation) as GameObject;
-				Destroy(turretExplodeObject, 5f);
+				GameObject fragExplodeObject = Instantiate(fragGrenadeExplosionPrefab, location.position, location.rotation) as GameObject;
+				Destroy(fragExplodeObject, 5f);
 				break;
 			
 			case ExplosionTypes.TurretExplosion:
-				GameObject fragExplodeObject = Instantiate(turretExplosionPrefab, location.position, location.rotation) as GameObject;
-				Destroy(fragExplodeObject, 5f);
+				GameObject turretExplodeObject = Instantiate(turretExplosionPrefab, location.position, location.rotation) as GameObject;
+				Destroy(turretExplodeObject, 5f);
 				break;
 			
 			case ExplosionTypes.FlashExplosion:
