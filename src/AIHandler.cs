@@ -411,7 +411,7 @@ public class AIHandler : UnitBehavior
         // any new target counts as closer.
         float currDistSqr = currentTarget != null ? Vector3.SqrMagnitude(currentTarget.position - this.transform.position) : float.PositiveInfinity;// Make very far away if there is no current target
         float newDistSqr = newtarget != null ? Vector3.SqrMagnitude(newtarget.position - this.transform.position) : float.PositiveInfinity;// Make very far away if the new target is null
-        bool target1IsClose = newDistSqr < currDistSqr ? true : false;
+        bool newIsCloser = newDistSqr < currDistSqr ? true : false;
 
         // Example starting from focus 0, with the current target hidden but inside the facing arc
         // and the new one visible, closer and outside the arc: +20, -20, -40 gives -40, so a
@@ -456,7 +456,7 @@ public class AIHandler : UnitBehavior
                     targetFocus += 10;//improve the chance to switch to this target
                 }
 
-                if (target1IsClose)
+                if (newIsCloser)
                 {
                     targetFocus -= 40;
                 }

@@ -34,11 +34,11 @@ public class UseCloak : UseItem
 					{
 						cloakTimer = 0f;
 						cloaked = false;
-						Renderer[] r = thisTransform.root.GetComponentsInChildren<Renderer>();
-						for(int i = 0; i < r.Length; i++)
+						Renderer[] renderers = thisTransform.root.GetComponentsInChildren<Renderer>();
+						for(int i = 0; i < renderers.Length; i++)
 						{
-							r[i].material.shader = shaderBuffer[i];
-							r[i].material.SetFloat("_Outline", 0.003f);
+							renderers[i].material.shader = shaderBuffer[i];
+							renderers[i].material.SetFloat("_Outline", 0.003f);
 						}
 						Decoration dec = thisTransform.root.GetComponent<Decoration>();
 						dec.aspect.aspectName = aspectBuffer;
@@ -60,12 +60,12 @@ public class UseCloak : UseItem
 		myItemStats.itemQuantity--;
 		cloakTimer 				= 0f;
 		cloaked 				= true;
-		Renderer[] r 			= thisTransform.root.GetComponentsInChildren<Renderer>();
-		shaderBuffer = new Shader[r.Length];
-		for(int i = 0; i < r.Length; i++)
+		Renderer[] renderers 			= thisTransform.root.GetComponentsInChildren<Renderer>();
+		shaderBuffer = new Shader[renderers.Length];
+		for(int i = 0; i < renderers.Length; i++)
 		{
-			shaderBuffer[i] = r[i].material.shader;
-			r[i].material.shader = cloakEffectShader;
+			shaderBuffer[i] = renderers[i].material.shader;
+			renderers[i].material.shader = cloakEffectShader;
 		}
 		Decoration dec = thisTransform.root.GetComponent<Decoration>();
 		aspectBuffer = dec.aspect.aspectName;

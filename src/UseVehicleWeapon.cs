@@ -26,11 +26,11 @@ public class UseVehicleWeapon : UseWeapon
     {
         if(MyManager.CurrentUnitTarget() != null)
         {
-            Vector3 mF = thisTransform.position;
-            mF.y = 0.0f;
-            Vector3 tP = MyManager.CurrentUnitTarget().position;
-            tP.y = 0.0f;
-            Vector3 direction = tP - mF;
+            Vector3 myPos = thisTransform.position;
+            myPos.y = 0.0f;
+            Vector3 targetPos = MyManager.CurrentUnitTarget().position;
+            targetPos.y = 0.0f;
+            Vector3 direction = targetPos - myPos;
             float angle = Vector3.Angle(direction, MyManager.weaponMountPoints[0].forward);
             
 

@@ -305,11 +305,11 @@ public class UseWeapon : UnitBehavior
             return;
         }
 
-        Vector3 mF = thisTransform.position;
-        mF.y = 0;
-        Vector3 tP = MyManager.CurrentUnitTarget().position;
-        tP.y = 0;
-        Vector3 direction = tP - mF;
+        Vector3 myPos = thisTransform.position;
+        myPos.y = 0;
+        Vector3 targetPos = MyManager.CurrentUnitTarget().position;
+        targetPos.y = 0;
+        Vector3 direction = targetPos - myPos;
 
         float angle = 360;
 
@@ -522,11 +522,11 @@ public class UseWeapon : UnitBehavior
         {
             Transform ourTarget = MyManager.CurrentUnitTarget();
             bool sendDamage = true;
-            BaseManager mym = ourTarget.GetComponent<BaseManager>();
-            if(mym != null && mym.CurrentUnitOrder() == UnitOrderTypes.AttackMelee && Globals.myPlayerStats.difficultyLevel == 1 && UnityEngine.Random.value > 0.5f)
+            BaseManager targetManager = ourTarget.GetComponent<BaseManager>();
+            if(targetManager != null && targetManager.CurrentUnitOrder() == UnitOrderTypes.AttackMelee && Globals.myPlayerStats.difficultyLevel == 1 && UnityEngine.Random.value > 0.5f)
             {
                 sendDamage = false;
-                ourTarget = mym.CurrentUnitTarget();
+                ourTarget = targetManager.CurrentUnitTarget();
             }
 
             int damage = MyManager.currentWeaponStats.damage;
@@ -556,7 +556,7 @@ public class UseWeapon : UnitBehavior
             }
 
             
-            if(sendDamage && MyManager.currentWeaponStats.weaponType == WeaponTypes.SniperRifle && mym != null && mym.thisUnitStats.unitType == UnitTypes.Infantry && UnityEngine.Random.value < Globals.headshotChance)
+            if(sendDamage && MyManager.currentWeaponStats.weaponType == WeaponTypes.SniperRifle && targetManager != null && targetManager.thisUnitStats.unitType == UnitTypes.Infantry && UnityEngine.Random.value < Globals.headshotChance)
             {
                 StatsManager.Instance.AddAchievementProgress(Achievements.EYE_OF_ANDROMEDA, 1);
                 damage = Globals.headshotDamage;
