@@ -104,7 +104,7 @@ public class Android_MecanimController : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 	myRenderer = GetComponentInChildren<SkinnedMeshRenderer> ();
-		myUnitManager = (UnitManager)GetComponent<UnitManager> ();
+		myUnitManager = GetComponent<UnitManager> ();
 	}
 	
 	// Update is called once per frame

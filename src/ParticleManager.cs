@@ -240,7 +240,7 @@ public class ParticleManager : MonoBehaviour
 				var targetPosition = package.targetPosition;
 				targetPosition.y += 2f;
 				tracer.transform.LookAt(targetPosition);
-				var distance = (float)Vector3.Distance(tracer.transform.position, package.targetPosition);
+				var distance = Vector3.Distance(tracer.transform.position, package.targetPosition);
 				var ratio = 0.9f;
 				if (distance < 14)
 					ratio = 0.9f;

@@ -63,7 +63,7 @@ public class ShipManager : BaseManager
 			wpn.transform.localScale = Vector3.one;
             equippedWeapons[i] = wpn;
             MeshRenderer[] visualEffects = wpn.GetComponentsInChildren<MeshRenderer>();
-            WeaponStats weaponScript = wpn.GetComponent<WeaponStats>() as WeaponStats;
+            WeaponStats weaponScript = wpn.GetComponent<WeaponStats>();
             if (i == 0)
             {
                 currentWeaponStats = weaponScript;
@@ -119,7 +119,7 @@ public class ShipManager : BaseManager
         SphereSensor sensor = null;
         if (sensorTrans != null)
         {
-            sensor = sensorTrans.GetComponent<SphereSensor>() as SphereSensor;
+            sensor = sensorTrans.GetComponent<SphereSensor>();
             if (sensor != null)
             {
                 sensor.AddFocus(Globals.playerOwnerAspect);
@@ -139,7 +139,7 @@ public class ShipManager : BaseManager
             {
                 gameObject.layer = Globals.layerPlayerUnit;
             }
-            Decoration decoration = this.GetComponent<Decoration>() as Decoration;
+            Decoration decoration = this.GetComponent<Decoration>();
             if (decoration != null && thisUnitStats.unitType != UnitTypes.Missile)
             {
                 decoration.aspect.aspectName = Globals.playerOwnerAspect;
@@ -162,7 +162,7 @@ public class ShipManager : BaseManager
         {
             // Else if it is an AI unit, add the AI's AI Handler and assign it to the AI aspect
             gameObject.layer = Globals.layerEnemyUnit;
-            Decoration decoration = this.GetComponent<Decoration>() as Decoration;
+            Decoration decoration = this.GetComponent<Decoration>();
             if (decoration != null)
             {
                 decoration.aspect.aspectName = Globals.aiOwnerAspect;
@@ -187,7 +187,7 @@ public class ShipManager : BaseManager
                 aiScript.ally = Globals.aiOwnerAspect;
                 aiScript.target = Globals.playerOwnerAspect;
             }			
-            Renderer[] shipRenderers = GetComponentsInChildren<Renderer>() as Renderer[];
+            Renderer[] shipRenderers = GetComponentsInChildren<Renderer>();
             for (int k = 0; k < shipRenderers.Length; k++)
             {
                 if (thisUnitStats.hidden)
@@ -380,7 +380,7 @@ public class ShipManager : BaseManager
         {
             selectedMissileIndex = 0;
         }
-        ItemStats itemStats = equippedItems[selectedMissileIndex].GetComponent<ItemStats>() as ItemStats;
+        ItemStats itemStats = equippedItems[selectedMissileIndex].GetComponent<ItemStats>();
         Messenger<int>.Broadcast("hud_missile_quantity", itemStats.itemQuantity);
         Messenger<string, int>.Broadcast("hud_missile_type", "item" + itemStats.itemModel.ToString(), selectedMissileIndex);
     }
@@ -389,7 +389,7 @@ public class ShipManager : BaseManager
         thisUnitStats.HitPoints = thisUnitStats.MaxHitPoints;
         for (int i = 0; i < equippedItems.Length; i++)
         {
-            ItemStats itemStats = equippedItems[i].GetComponent<ItemStats>() as ItemStats;
+            ItemStats itemStats = equippedItems[i].GetComponent<ItemStats>();
             itemStats.itemQuantity = itemStats.itemStartingQuantity;
             if (selectedMissileIndex == i)
             {
@@ -401,7 +401,7 @@ public class ShipManager : BaseManager
             thisUnitStats.currentShieldHP = thisUnitStats.maxShieldHP;
         }
         thisUnitStats.shieldUses = thisUnitStats.shieldStartingUses;
-        Health healthComp = GetComponent<Health>() as Health;
+        Health healthComp = GetComponent<Health>();
         if (healthComp != null)
         {
             if (healthComp.onFire)
@@ -550,7 +550,7 @@ public class ShipManager : BaseManager
             currentTarget = itemPackage.targetTransform;
             if (currentTarget != null)
             {
-                targetUnitManager = currentTarget.GetComponent<BaseManager>() as BaseManager;
+                targetUnitManager = currentTarget.GetComponent<BaseManager>();
             }
             currentTargetPosition = itemPackage.targetPosition;
             currentOrder = UnitOrderTypes.UseItem;
@@ -586,14 +586,14 @@ public class ShipManager : BaseManager
                 currentOrder = UnitOrderTypes.AttackRanged;
                 currentAction = UnitActionStates.None;
                 currentTarget = target;
-                targetUnitManager = currentTarget.GetComponent<BaseManager>() as BaseManager;
+                targetUnitManager = currentTarget.GetComponent<BaseManager>();
             }
             else if (currentMove == UnitMovementStates.Stopped)
             {
                 currentOrder = UnitOrderTypes.AttackRanged;
                 currentAction = UnitActionStates.None;
                 currentTarget = target;
-                targetUnitManager = currentTarget.GetComponent<BaseManager>() as BaseManager;
+                targetUnitManager = currentTarget.GetComponent<BaseManager>();
             }
             if (thisUnitStats.hidden)
             {
@@ -622,7 +622,7 @@ public class ShipManager : BaseManager
             currentOrder = UnitOrderTypes.AttackMelee;
             currentAction = UnitActionStates.None;
             currentTarget = target;
-            targetUnitManager = currentTarget.GetComponent<BaseManager>() as BaseManager;
+            targetUnitManager = currentTarget.GetComponent<BaseManager>();
         }
     }
 	
@@ -685,7 +685,7 @@ public class ShipManager : BaseManager
         {
             thisUnitStats.hidden = false;
             tag = "unit";
-            Renderer[] renderers = GetComponentsInChildren<Renderer>() as Renderer[];
+            Renderer[] renderers = GetComponentsInChildren<Renderer>();
             for (int k = 0; k < renderers.Length; k++)
             {
                 renderers[k].enabled = true;
@@ -752,12 +752,12 @@ public class ShipManager : BaseManager
                     thisUnitStats.unitOwner == UnitOwnerTypes.None ||
                     (thisUnitStats.unitOwner == UnitOwnerTypes.Player && thisUnitStats.unitType != UnitTypes.None))
                 {
-                    Destroy(GetComponent<Decoration>() as Decoration);
-                    Destroy(GetComponent<Entity>() as Entity);
-                    Destroy(GetComponent<RAINAgent>() as RAINAgent);
-                    Destroy(GetComponentInChildren<RAINPathManager>() as RAINPathManager);
-                    Destroy(GetComponentInChildren<SphereSensor>() as SphereSensor);
-                    Destroy(GetComponentInChildren<BehaviorTreeMind>() as BehaviorTreeMind);
+                    Destroy(GetComponent<Decoration>());
+                    Destroy(GetComponent<Entity>());
+                    Destroy(GetComponent<RAINAgent>());
+                    Destroy(GetComponentInChildren<RAINPathManager>());
+                    Destroy(GetComponentInChildren<SphereSensor>());
+                    Destroy(GetComponentInChildren<BehaviorTreeMind>());
                 }
             }
         }

@@ -181,7 +181,7 @@ public class UnitManager : BaseManager {
 			}
 				
 			if (thisUnitStats.hasPortrait) {
-				Messenger<Transform, BaseManager>.Broadcast("hud_character_selector_add", thisTransform, (BaseManager)this);
+				Messenger<Transform, BaseManager>.Broadcast("hud_character_selector_add", thisTransform, this);
 			}
 		} else if (thisUnitStats.unitOwner == UnitOwnerTypes.AI) {
 			thisUnitStats.MaxHitPoints = (int)(thisUnitStats.MaxHitPoints * Globals.difficultyHPModifier[Globals.myPlayerStats.difficultyLevel]);

@@ -429,7 +429,7 @@ public class UseWeapon : UnitBehavior
             }
 
 
-            int needToHit = (int)(MyManager.currentWeaponStats.accuracyModifier + markedModifier + rangeModifier + myStats.attackRanged + UnityEngine.Random.Range(0,10));
+            int needToHit = MyManager.currentWeaponStats.accuracyModifier + markedModifier + rangeModifier + myStats.attackRanged + UnityEngine.Random.Range(0,10);
 
             if(isMoving)
             {
