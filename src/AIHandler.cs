@@ -74,7 +74,7 @@ public class AIHandler : UnitBehavior
 			   && MyManager.CurrentUnitOrder() != UnitOrderTypes.Idle 
 			   && MyManager.CurrentUnitOrder() != UnitOrderTypes.IdleWorking 
                && MyManager.CurrentUnitOrder() != UnitOrderTypes.Default 
-               && MyManager.CurrentUnitOrder() != 0 
+               && MyManager.CurrentUnitOrder() != UnitOrderTypes.None 
                 && MyManager.CurrentUnitOrder() != UnitOrderTypes.Patrol 
                 && MyManager.CurrentUnitOrder() != UnitOrderTypes.Move
                 && MyManager.CurrentUnitOrder() != UnitOrderTypes.Defend)//standard idle state

@@ -1,6 +1,5 @@
 /*
- * Orders a unit can hold; the names double as HUD sprite names. None must stay 0 (AIHandler
- * compares the order with 0).
+ * Orders a unit can hold; the names double as HUD sprite names. None must stay 0.
  */
 public enum UnitOrderTypes {
 	None = 0,
