@@ -75,9 +75,9 @@ public class UseDeployTurrets : UseItem {
 	{
 		Vector3 RangerPosition			= thisTransform.position;
 		RangerPosition.y				= 0f;
-		Vector3 PlayerTransformPosition	= MyManager.CurrentUnitTargetPosition();
-		PlayerTransformPosition.y		= 0f;
-		Vector3 toPosition				= PlayerTransformPosition - RangerPosition;
+		Vector3 TargetPosition			= MyManager.CurrentUnitTargetPosition();
+		TargetPosition.y				= 0f;
+		Vector3 toPosition				= TargetPosition - RangerPosition;
 		float angle						= Vector3.Angle(toPosition, thisTransform.forward);
 		if(angle <= 13f) 
 		{
