@@ -35,12 +35,12 @@ public class CMLDECollectible : MonoBehaviour {
 	}
 
 	public void ProcessKeys(string parms){
-		// Only the first word is checked before ary[1] is read, so a lone "item" with no second
+		// Only the first word is checked before words[1] is read, so a lone "item" with no second
 		// word fails the index.
-		string[] ary = parms.Split(' ');
-		switch(ary[0]){
+		string[] words = parms.Split(' ');
+		switch(words[0]){
 		case "item":
-			switch(ary[1]){
+			switch(words[1]){
 			case "collect":
 				collected = true;
 				gameObject.BroadcastMessage("Speak", -1);

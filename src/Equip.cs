@@ -84,8 +84,8 @@ public class Equip : MonoBehaviour {
 						return;
 					}
 				}
-				Transform temp = Resources.Load(prefabname, typeof(Transform)) as Transform;
-				Transform instance = Instantiate(temp) as Transform;
+				Transform prefab = Resources.Load(prefabname, typeof(Transform)) as Transform;
+				Transform instance = Instantiate(prefab) as Transform;
 				instance.parent = child;
 				instance.localRotation = Quaternion.Euler(rotation);
 				instance.localPosition = position;

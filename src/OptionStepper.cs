@@ -29,8 +29,8 @@ public class OptionStepper : MonoBehaviour {
 		OptionLabel.text=weaponStats[selectedIndex].weaponModel.ToString();
 		if(weaponStats[selectedIndex].requiredCTC!=CTCModels.None){
 			bool ctcUnlocked=false;
-			CharSelectController temp=(CharSelectController)FindObjectOfType(typeof(CharSelectController));
-			if(Globals.myPlayerStats.playerCharacters[temp.currentQuad].unitCTCs.Contains(weaponStats[selectedIndex].requiredCTC)){
+			CharSelectController charSelectController=(CharSelectController)FindObjectOfType(typeof(CharSelectController));
+			if(Globals.myPlayerStats.playerCharacters[charSelectController.currentQuad].unitCTCs.Contains(weaponStats[selectedIndex].requiredCTC)){
 				ctcUnlocked=true;
 			}
 			if(ctcUnlocked){

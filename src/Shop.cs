@@ -70,20 +70,20 @@ public class Shop : MonoBehaviour {
 	 
 	 //This, and BroadcastMessage are used to call this functionality
 	public void ProcessKeys(string arg){
-		// For "Shop Open", ary[2] is the merchant name appended to "_Merchant".
-		string[] ary = arg.Split(' ');
-		switch(ary[0]){
+		// For "Shop Open", words[2] is the merchant name appended to "_Merchant".
+		string[] words = arg.Split(' ');
+		switch(words[0]){
 		case "Shop":
-			switch(ary[1]){
+			switch(words[1]){
 			case "Open":
-				OpenShop(ary[2]);
+				OpenShop(words[2]);
 				break;
 			}
 			break;
 		case "dialogue":
-			switch(ary[1]){
+			switch(words[1]){
 			case "speak":
-				BroadcastMessage("Speak", int.Parse(ary[2]));
+				BroadcastMessage("Speak", int.Parse(words[2]));
 				break;
 			}
 			break;

@@ -75,7 +75,7 @@ public class TCTUIController : MonoBehaviour {
     
 	// Character Selection Controls
 	
-    private CharSelectController charController;
+    private CharSelectController charSelectController;
     public GameObject missionLoadingWindow;
     public GameObject unlockMissionDialogWindow;
     public UILocalize unlockMissionDialogTitle;
@@ -137,7 +137,7 @@ public class TCTUIController : MonoBehaviour {
     void Start() {
         SpecifyMainMenu();
         titleScript = UITitles.GetComponent<HeaderController>();
-        charController = CharacterUI.GetComponent<CharSelectController>();
+        charSelectController = CharacterUI.GetComponent<CharSelectController>();
         backButton.isEnabled = BackButtonEnabled;
 
         initData();
@@ -457,7 +457,7 @@ public class TCTUIController : MonoBehaviour {
             StartGameSelected();
         }
         else {
-            charController.openCharacterSelect();
+            charSelectController.openCharacterSelect();
             toggleBackButton();
         }
     }
@@ -547,7 +547,7 @@ public class TCTUIController : MonoBehaviour {
 	
     void MMEditSquad() {
         PlayAnimation(false, "mainMenu_intro", MenuMain.animation);
-        charController.openCharacterSelect();
+        charSelectController.openCharacterSelect();
     }
 
     public void OMQuality() {
@@ -920,7 +920,7 @@ public class TCTUIController : MonoBehaviour {
 
         //only close if its the chardisplay
         if (currentUI == "Character-Select") {
-            charController.closeCharacterSelect();
+            charSelectController.closeCharacterSelect();
             
             PlayAnimation(true, "cSelect_headerRefresh", UITitles.animation);
             titleScript.updateText(titleLoading);
@@ -970,10 +970,10 @@ public class TCTUIController : MonoBehaviour {
             }
         }
 
-        charController.populateWeaponData(WeaponStatsList);
+        charSelectController.populateWeaponData(WeaponStatsList);
 
-        charController.PopulateCTCData();
-        charController.popItemData(itemStats);
+        charSelectController.PopulateCTCData();
+        charSelectController.popItemData(itemStats);
     }
 
 	
@@ -1023,7 +1023,7 @@ public class TCTUIController : MonoBehaviour {
                     openMainMenu();
                 }
 
-                charController.closeCharacterSelect();
+                charSelectController.closeCharacterSelect();
 				
 				break;
 			case "Character-Edit":
