@@ -359,7 +359,7 @@ public class CharSelectController : MonoBehaviour {
 		for(int i=0; i<stats.size; i++)
 		{	
 			// Get the grid and build the weapons as children.
-			GameObject clone = NGUITools.AddChild(weaponToggleGrid, weaponTogglePrefab) as GameObject;
+			GameObject clone = NGUITools.AddChild(weaponToggleGrid, weaponTogglePrefab);
 			clone.GetComponent<WeaponButtonController>().popData(stats[i], i);
 			weaponToggleList.Add(clone);
 			myWindow.CheckList[i] = clone.GetComponent<UICheckbox>();
@@ -389,7 +389,7 @@ public class CharSelectController : MonoBehaviour {
 		{
 			if(ctcm != CTCModels.None)
 			{
-				GameObject clone = NGUITools.AddChild(ctcListGrid, ctcPrefab) as GameObject;
+				GameObject clone = NGUITools.AddChild(ctcListGrid, ctcPrefab);
 				CTCController	CTCscrpt = clone.GetComponent<CTCController>();
 				CTCscrpt.ctcModel = ctcm;
 				CTCscrpt.ctcCost = Globals.ctcCostList[ctcm];
