@@ -20,9 +20,8 @@ public class HeaderController : MonoBehaviour {
 
 	public void showLogo(bool _enabled){
 		logoSwitch = _enabled;
-		bool CASE = logoSwitch;
 		
-		switch(CASE){
+		switch(logoSwitch){
 		  case false:
 			LogoText.alpha=0;
 			TitleLabel.alpha=1;
@@ -38,9 +37,8 @@ public class HeaderController : MonoBehaviour {
 	
 	public void fadeLogo(bool _enabled){
 		logoSwitch = _enabled;
-		bool CASE = logoSwitch;
 		
-		switch(CASE){
+		switch(logoSwitch){
 		case false:
 			TweenAlpha.Begin(LogoObject, 0.5f, 0);
 			TweenAlpha.Begin(TitleObject, 1.0f, 1);
