@@ -28,10 +28,10 @@ public class ActionsHUD : MonoBehaviour {
 		Rect _area=new Rect(0,0,area.width*0.36f,area.height*0.36f);
 
 		GUI.BeginGroup(area);
-		DrawGlyph(0, 1, 0, area.height*0.32f, _area);
-		DrawGlyph(1, 2, area.width*0.32f, 0, _area);
-		DrawGlyph(2, 4, area.width*0.64f, area.height*0.32f, _area);
-		DrawGlyph(3, 8, area.width*0.32f, area.height*0.64f, _area);
+		DrawGlyph(0, (int)eAvailableActions.Investigate, 0, area.height*0.32f, _area);
+		DrawGlyph(1, (int)eAvailableActions.Interact, area.width*0.32f, 0, _area);
+		DrawGlyph(2, (int)eAvailableActions.SpeakTo, area.width*0.64f, area.height*0.32f, _area);
+		DrawGlyph(3, (int)eAvailableActions.Collect, area.width*0.32f, area.height*0.64f, _area);
 		GUI.EndGroup();
 	}
 
