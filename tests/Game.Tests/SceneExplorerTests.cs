@@ -45,12 +45,18 @@ namespace Game.Tests
 		public SceneExplorerTests()
 		{
 			Environment.SetEnvironmentVariable("GAME_SCENE_EXPLORER_PORT", port.ToString());
-			new GameHost().Boot("Logos");
 			// a path of this test's own, which no explorer left over from another test in this process answers
 			window.Path = "/" + Guid.NewGuid().ToString("N");
+			HostScene("Logos");
+			endPoint.Port = port;
+		}
+
+		/// <summary>Loads the scene and points its explorer at this test's path.</summary>
+		void HostScene(string scene)
+		{
+			new GameHost().Boot(scene);
 			GameObject.Find("SceneExplorer").GetComponent<SceneExplorerNetworkManager>().connectionGuid = window.Path;
 			Engine.Step();
-			endPoint.Port = port;
 		}
 
 		public override void Dispose()
@@ -131,9 +137,7 @@ namespace Game.Tests
 		[Fact]
 		public void AnObjectSwitchedOffThroughTheExplorerStaysListedAndComesBackOnWithItsListenersOnce()
 		{
-			new GameHost().Boot("MainMenu");
-			GameObject.Find("SceneExplorer").GetComponent<SceneExplorerNetworkManager>().connectionGuid = window.Path;
-			Engine.Step();
+			HostScene("MainMenu");
 			client.Connect(managers, window, endPoint, () => connected = true, () => lost = true, null);
 			GameObject globals = GameObject.Find("Globals");
 			int logged = log.Count;
@@ -175,9 +179,7 @@ namespace Game.Tests
 		[Fact]
 		public void ChangedTransformFieldsPropertiesAndArrayElementsSentBackMoveTheirObjects()
 		{
-			new GameHost().Boot("Skirmish01");
-			GameObject.Find("SceneExplorer").GetComponent<SceneExplorerNetworkManager>().connectionGuid = window.Path;
-			Engine.Step();
+			HostScene("Skirmish01");
 			client.Connect(managers, window, endPoint, () => connected = true, () => lost = true, null);
 			Ask("CommandRequestSceneHierarchy", new CommandRequestSceneHierarchy().ConvertToJSON(), "CommandSendSceneHierarchy");
 
